@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Data;
 using System.Data.OleDb;
-using Infra.Kadry;
 using Infra.Bazy;
 using Infra;
 using System.Windows.Forms;

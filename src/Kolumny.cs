@@ -5,9 +5,7 @@ using System.Data.SqlClient;
 
 using Infra.Standardy;
 using Infra.Bezpieczenstwo;
-using Infra.NarzedziaDlaUstawien;
 using Infra.Bazy;
-using Infra.Funkcje;
 
 namespace Infra.Narzedzia
 {

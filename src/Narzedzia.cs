@@ -1,8 +1,5 @@
 using System.Data.SqlClient;
-using Infralib;
-using Infralib.Tablice;
 using System.Windows.Forms;
-using Infralib.Baza;
 
 namespace Infra.Narzedzia
 {

@@ -3,13 +3,8 @@ using System.Windows.Forms;
 
 using Infra;
 using Infra.Bazy;
-using Infra.Multi;
-using Infra.Wykazy;
-using Infra.Kontrolki;
 using Infra.Narzedzia;
-using Infra.Translator;
 using Infra.Formy;
-using Infra.Wydruk;
 
 namespace Infra.Narzedzia
 {

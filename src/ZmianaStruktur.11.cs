@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
-using Wyjatki;
 using Infra.Bazy;
 using Infra.Formy;
 

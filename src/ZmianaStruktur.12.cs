@@ -3,7 +3,6 @@ using System.Collections;
 using System.Windows.Forms;
 using System.Data.SqlClient;
 using Infra.Bazy;
-using Infra.Funkcje;
 using Infra.Formy;
 
 namespace Infra.Narzedzia

@@ -11,13 +11,8 @@ namespace Infra.Narzedzia
     /// Brings the database schema up to versions 1.36 and 1.37, one step method per version; a step
     /// returns false at the first failing operation and leaves the rest of that step undone.
     /// </summary>
-    public class ZmianaStruktur
+    public partial class ZmianaStruktur
     {
-        DostepBd baza;
-        AnalizaBazySql analBazy;
-        SplashDialog splash;
-        public static bool pokazujKomunikaty;
-        public static string ostatniKomunikat;
         /// <summary>
         /// Splits each posting-scheme table into separate debit (WN) and credit (MA) columns. Order
         /// matters: the primary key is rebuilt and the foreign keys into the table are dropped

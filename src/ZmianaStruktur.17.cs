@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using Infra;
-using Infra.Baza;
 using Infra.Bazy;
-using Infra.Struktura;
 using Infra.Formy;
 
 namespace Infra.Narzedzia

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 
 using Infra;
-using Infra.DB;
 
 namespace Infra.Narzedzia
 {

@@ -10,7 +10,7 @@ namespace Infra.Narzedzia
     /// <summary>
     /// Klasa odpowiedzialna za przygotowanie zmian w strukturach tabel bazy danych przy jej aktualizacji.
     /// </summary>
-    public class ZmianaStruktur
+    public partial class ZmianaStruktur
     {
         /// <summary>
         /// Obiekt dostępu do bazy danych.
@@ -25,14 +25,6 @@ namespace Infra.Narzedzia
         /// Obiekt formy splash wyświetlany w czasie arktualizacji nie będącej konwersją.
         /// </summary>
         private SplashDialog splash;
-        /// <summary>
-        /// Flaga określająca czy komunikaty o błędach pojawiają się przy wyjątkach.
-        /// </summary>
-        public static bool pokazujKomunikaty;
-        /// <summary>
-        /// Ostatni komunikat (wyjątek).
-        /// </summary>
-        public static string ostatniKomunikat;
 
         #region Wersja 1.53
 

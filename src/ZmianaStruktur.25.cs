@@ -6,8 +6,6 @@ using System.Data.SqlClient;
 using Infra.Bazy;
 using Infra.Formy;
 using Infra.Narzedzia;
-using Infra.Objekty;
-using Infra.Okna;
 
 namespace Infra.Narzedzia
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 
-using Infra.Akcje;
 using Infra.Bazy;
 using Infra.Formy;
 

@@ -10,21 +10,8 @@ namespace Infra.Narzedzia
     /// Brings the database schema up one version at a time. Each WersjaX_YY method returns false at
     /// the first failed step, and its remaining steps are skipped.
     /// </summary>
-    public class ZmianaStruktur
+    public partial class ZmianaStruktur
     {
-        private DostepBd baza;
-        private AnalizaBazySql analBazy;
-        private SplashDialog splash;
-        /// <summary>
-        /// When true, each failed SQL script is also shown to the user in a message box. Either
-        /// way, the error text is stored in ostatniKomunikat.
-        /// </summary>
-        public static bool pokazujKomunikaty;
-        /// <summary>
-        /// Holds the full text of the last caught exception so the caller can report it after a
-        /// step returns false. It is static, so it is shared by every instance.
-        /// </summary>
-        public static string ostatniKomunikat;
 
         /// <summary>
         /// Adds an Operator column to the account selection and balance template tables and makes

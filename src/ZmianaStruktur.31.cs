@@ -12,14 +12,9 @@ namespace Infra.Narzedzia
   /// schema one version forward and returns false on the first step that fails, leaving the rest of
   /// that step undone.
   /// </summary>
-  public class ZmianaStruktur
+  public partial class ZmianaStruktur
   {
-    private DostepBd baza;
-    private AnalizaBazySql analBazy;
-    private SplashDialog splash;
 
-    public static bool pokazujKomunikaty;
-    public static string ostatniKomunikat;
     
     /// <summary>
     /// Adds two columns and creates the report definition tables. Title and column definitions are

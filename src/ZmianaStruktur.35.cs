@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
-using Infra.Kontrolki;
-using Infra.Ksiegi;
-using Infra.FK;
 using Infra.Bazy;
 
 

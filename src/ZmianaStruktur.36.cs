@@ -4,7 +4,6 @@ using System.Collections;
 using System.Windows.Forms;
 using Infra.Bazy;
 using Infra.Formy;
-using Infra.Obsluga;
 
 namespace Infra.Narzedzia
 {

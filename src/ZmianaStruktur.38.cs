@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections;
 
-using NarzedziaSQLEngine;
 
 namespace Infra.Narzedzia
 {

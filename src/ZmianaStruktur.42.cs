@@ -3,7 +3,6 @@ using System.Collections;
 using System.Windows.Forms;
 using Infra;
 using Infra.Bazy;
-using Infra.Parametry;
 using Infra.Formy;
 
 namespace Infra.Narzedzia

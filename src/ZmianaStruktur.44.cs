@@ -11,22 +11,9 @@ namespace Infra.Narzedzia
     /// Upgrade steps for each schema version. Each step sets the progress text, enters single mode,
     /// changes the schema and leaves single mode. It returns false when any checked call fails.
     /// </summary>
-    public class ZmianaStruktur
+    public partial class ZmianaStruktur
     {
-        Infra.Bazy.DostepBd baza;
-        AnalizaBazySql analBazy;
-        SplashDialog splash;
 
-        /// <summary>
-        /// When true, a failure inside a step is also shown in a message box. Otherwise it is only
-        /// kept in ostatniKomunikat.
-        /// </summary>
-        public static bool pokazujKomunikaty;
-        /// <summary>
-        /// Full text of the last exception caught in a step, so the caller can report it after a
-        /// false result.
-        /// </summary>
-        public static string ostatniKomunikat;
 
         bool Wersja2_90()                   // ZMIANA STRUKTUR
         {

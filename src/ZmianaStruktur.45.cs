@@ -3,8 +3,6 @@ namespace Infra.Narzedzia {
   using System.Collections;
   using System.Windows.Forms;
   using Infra;
-  using Infra.Baza;
-  using Infra.Analiza;
 
   public partial class ZmianaStruktur {
 

@@ -3,9 +3,6 @@ using System.Data.SqlClient;
 using Infra.Formy;// <- for Splash dialog
 using Infra.Narzedzia;// <- Dla typu DefPolTabeli
 using Infra.Bazy;
-using Infra.Sumy;
-using Infra.OdwolaniaException;
-using Infra.AkcesBazyDanych;
 using System.Collections;
 using System.Windows.Forms;
 

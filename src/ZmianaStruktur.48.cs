@@ -4,7 +4,6 @@ namespace Infra.Narzedzia
   using System.Windows.Forms;
   using System.Collections;
   using Infra.Bazy;
-  using Infra.Obsluga;
   using Infra.Formy;
   using Infra.Narzedzia;
 

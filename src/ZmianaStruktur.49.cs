@@ -14,20 +14,7 @@ namespace Infra.Narzedzia
     /// the database in single-user mode and the splash window still shown, because the switch back
     /// and Hide come only at the end.
     /// </summary>
-    public class ZmianaStruktur {
-        private DostepBd baza;
-        private AnalizaBazySql analBazy;
-        private SplashDialog splash;
-        /// <summary>
-        /// When false, errors go only to ostatniKomunikat and neither the splash nor a message box
-        /// is shown.
-        /// </summary>
-        public static bool pokazujKomunikaty;
-        /// <summary>
-        /// Holds the text of the last failed step, prefixed with the object name, so callers can
-        /// report it without a dialog.
-        /// </summary>
-        public static string ostatniKomunikat;
+    public partial class ZmianaStruktur {
 
         /// <summary>
         /// Creates the description table before the link table, because the link table's third

@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Data.SqlClient;
 using Infra.Bazy;
-using Infra.Struktury;
-using Infra.Komunikaty;
-using Infra.Slowniki;
 using Infra.Formy;
 using Infra;
 

@@ -3,18 +3,8 @@ using System.Linq;
 using System.Collections;
 using System.Windows.Forms;
 
-using Infralib;
-using Infralib.Dane;
-using Infralib.DI;
-using Infralib.Program;
-using Infralib.Sys;
-using Infralib.Txt;
-using Infralib.Wyk;
 
 using Infra.Formy;
-using Infra.Kalendarz;
-using Infra.Sql;
-using Infra.Walidacja;
 
 namespace Infra.Narzedzia
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Infra;
 using Infra.Bazy;
 using Infra.Narzedzia;
-using Infra.Tekst;
 using Infra.Formy;
 
 namespace Infra.Narzedzia {

@@ -1,6 +1,5 @@
 using System;
 using Infra.Formy;
-using Infra.Utils;
 using Infra.Narzedzia;
 using Infra.Bazy;
 using System.Windows.Forms;

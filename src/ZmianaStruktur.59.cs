@@ -3,7 +3,6 @@ using Infra.Bazy;
 using System.Windows.Forms;
 using System.Collections;
 using Infra.Narzedzia;
-using Infra.Ogloszenia;
 using Infra.Formy;
 
 namespace Infra.Narzedzia

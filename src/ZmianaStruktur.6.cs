@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Linq;
 
-using Infra.Tablice; 
 using Infra.Bazy; 
 
 namespace Infra.Narzedzia
@@ -11,11 +10,8 @@ namespace Infra.Narzedzia
     /// Schema upgrade steps for the database reached through baza and analBazy; each step returns
     /// false on failure so the caller can stop the upgrade.
     /// </summary>
-    public class ZmianaStruktur
+    public partial class ZmianaStruktur
     {
-        private DostepBd baza;
-        private AnalizaBazySql analBazy;
-        private Infra.Formy.SplashDialog splash;
 
         /// <summary>
         /// Moves the schema to 1.17: renames KPKOPBank, adds SySlow, rebuilds the PK and the FKs to

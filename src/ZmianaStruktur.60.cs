@@ -3,7 +3,6 @@ using System.Collections;
 using Infra.Bazy;
 using System.Windows.Forms;
 using Infra.Formy;
-using Infra.Funkcje;
 
 namespace Infra.Narzedzia
 {
@@ -12,27 +11,13 @@ namespace Infra.Narzedzia
     /// Each method returns false at the first failed step and true only when every step and the
     /// switch back from single mode succeed.
     /// </summary>
-    public class ZmianaStruktur
+    public partial class ZmianaStruktur
     {
         #region Zmienne
-        private DostepBd baza;
-        private AnalizaBazySql analBazy;
-        private SplashDialog splash;
         #endregion Zmienne
 
         #region Zmienne publiczne statyczne
 
-        /// <summary>
-        /// Shared by all instances. When false, the splash screen and message boxes are not shown,
-        /// and callers must read ostatniKomunikat to learn what failed.
-        /// </summary>
-        public static bool pokazujKomunikaty;
-        /// <summary>
-        /// Holds the text of the last caught exception, prefixed with the name of the table being
-        /// created. Only the catch blocks here set it, so after a successful run it still holds any
-        /// earlier message.
-        /// </summary>
-        public static String ostatniKomunikat;
 
         #endregion Zmienne publiczne statyczne
 

@@ -3,11 +3,9 @@ using System.Linq;
 using Infra.Bazy;
 using System.Data;
 using System.Data.SqlClient;
-using Infra.Procesy;
 using Infra.Formy;
 using System.Collections;
 using System.Windows.Forms;
-using Infra.Params;
 
 namespace Infra.Narzedzia
 {

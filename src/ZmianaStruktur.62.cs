@@ -2,9 +2,6 @@ using System;
 using System.Data;
 using System.Collections;
 using Infra.Formy;
-using Infra.Opisy;
-using Infra.Read;
-using Infra.Uprawnienia;
 using System.Windows.Forms;
 using Infra.Bazy;
 

@@ -12,22 +12,9 @@ namespace Infra.Narzedzia
     /// Steps that upgrade the database structure one version at a time. Each WersjaX method returns
     /// false at the first failed step and true when all its changes are applied.
     /// </summary>
-    public class ZmianaStruktur
+    public partial class ZmianaStruktur
     {
-        /// <summary>
-        /// Static, so it is shared by every instance. When false, errors are kept only in
-        /// ostatniKomunikat and no message box is shown.
-        /// </summary>
-        public static bool pokazujKomunikaty;
-        /// <summary>
-        /// Holds the last error as the table or step name followed by the full exception text, for
-        /// example "PPKSkladki: System.Data...". A later success does not clear it.
-        /// </summary>
-        public static string ostatniKomunikat;
 
-        private DostepBd baza;
-        private AnalizaBazySql analBazy;
-        private SplashDialog splash;
 
         // Wersja 4.61
         private bool Wersja4_61()

@@ -7,12 +7,9 @@ using System.Data.SqlClient;
 using Microsoft.Win32;
 using System.Windows.Forms;
 
-using InfData;
-using Infra.Funkcje;
 using Infra.Bazy;
 using Infra.Formy;
 using Infra;
-using Infra.Data;
 
 namespace Infra.Narzedzia
 {

@@ -6,12 +6,8 @@ using System.Collections;
 using System.Net.Mail;
 using System.Windows.Forms;
 
-using Infra.Komunikaty;
-using Infra.Sesje;
 using Infra.Bazy;
-using Infra.Listy;
 using Infra.Formy;
-using Infra.Konta;
 
 
 

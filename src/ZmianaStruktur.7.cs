@@ -1,5 +1,4 @@
 using Infra.Bazy;
-using Infra.Utils;
 using System.Windows.Forms;
 using System.Collections;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using Infra.Bazy;
-using Infralib;
 using System.Windows.Forms;
 using System.Collections;
 using Infra.Formy;

@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Windows.Forms;
 using Infra.Bazy;
 using Infra.Formy;
-using Infra.Blm;
 
 namespace Infra.Narzedzia
 {

@@ -3,7 +3,6 @@ using System.Data.SqlClient;
 using System.Windows.Forms;
 
 using Infra.Formy;
-using Infra.Logika;
 using Infra.Bazy;
 using Infra.Narzedzia;
 
