@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Infra.Bazy;
+using SqlServerStandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Narzedzia.Tests
+{
+    /// <summary>
+    /// The SQL Server stand-in started in-process for one test, and a DostepBd on it.
+    /// </summary>
+    public sealed class SerwerTestowy : IDisposable
+    {
+        public readonly Serwer Serwer = new Serwer(0);
+        public readonly DostepBd Baza;
+
+        public SerwerTestowy()
+        {
+            Serwer.Start();
+            Baza = FabrykaDostepu.DajDostepBd(ConnectionString);
+        }
+
+        public string ConnectionString
+        {
+            get { return "Data Source=127.0.0.1," + Serwer.Port + ";Initial Catalog=Infra;User ID=sa;Password=x;Encrypt=false;Pooling=false"; }
+        }
+
+        public List<Zapis> Zapisy { get { return Serwer.Zapisy; } }
+
+        /// <summary>The statements whose text contains fragment (case ignored).</summary>
+        public List<Zapis> Z(string fragment)
+        {
+            return Zapisy.Where(z => z.Tekst.IndexOf(fragment, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+        }
+
+        public void Dispose()
+        {
+            Baza.ZamknijPolaczenie();
+            Serwer.Stop();
+        }
+    }
+}
