@@ -151,14 +151,14 @@ namespace Infra.Narzedzia
                         bw = new BinaryWriter(fs);
                         startIndex = 0;
                         // odczytaj blok danych
-                        retval = reader.GetBytes(1, startIndex, outByte, 0, bufferSize);
+                        retval = reader.GetBytes(0, startIndex, outByte, 0, bufferSize);
                         // odczyt i zapis całego pliku do lokalnego katalogu
                         while (retval == bufferSize)
                         {
                             bw.Write(outByte);
                             bw.Flush();
                             startIndex += bufferSize;
-                            retval = reader.GetBytes(1, startIndex, outByte, 0, bufferSize);
+                            retval = reader.GetBytes(0, startIndex, outByte, 0, bufferSize);
                         }
                         if (retval > 0)
                         {

@@ -20,6 +20,8 @@
               {
               string s;
 
+              // Zapisy poniżej czytają statyczne DaneInstalacyjne.baza.
+              DaneInstalacyjne.baza = baza;
               s = pOkres.ToString();
 
               DataTable dtm;

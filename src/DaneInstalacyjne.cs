@@ -8,6 +8,17 @@ namespace Infra.Narzedzia
    public partial class DaneInstalacyjne
    {
       /// <summary>
+      /// Baza, do której piszą zapisy danych instalacyjnych; ustawiają ją DefFKDane i zmiana
+      /// struktur.
+      /// </summary>
+      internal static DostepBd baza;
+      /// <summary>
+      /// Gdy false, błąd zapisu trafia tylko do ostatniKomunikat, bez okna komunikatu.
+      /// </summary>
+      public static bool pokazujKomunikaty = true;
+      public static string ostatniKomunikat = "";
+
+      /// <summary>
       /// Runs GenerujLog for each personnel table that keeps a change log. The calls are
       /// independent, and a new table that needs a change log has to be added to this list.
       /// </summary>
@@ -320,5 +331,208 @@ if not exists
                MessageBox.Show(ostatniKomunikat, "FKKartotekiWzorce");
          }
       }      
+
+      /// <summary>
+      /// Dopisuje parametr globalny NFK (FKParGlob). Istniejący parametr zachowuje swoją wartość
+      /// (TekstParam), status i aktywność; odświeżane są tylko jego opisy, gdy się różnią.
+      /// </summary>
+      private static void FKParGlob(int pOkresO, string pSyParam, char pTyp, string pNaParam, string pSyGrupy,
+         string pNaGrupy, string pTekstParam, string pDodOpisParam, string pStatus, bool pAktywna, string pOper,
+         System.DateTime pDataCzas)
+      {
+         ParGlob("FKParGlob", pOkresO, pSyParam, pTyp, pNaParam, pSyGrupy, pNaGrupy, pTekstParam, pDodOpisParam,
+            null, pStatus, pAktywna, pOper, pDataCzas);
+      }
+
+      /// <summary>
+      /// Dopisuje parametr globalny transportów (PPParGlob); jak FKParGlob, z TabelaListaWartosci.
+      /// </summary>
+      private static void PPParGlob(int pOkresO, string pSyParam, char pTyp, string pNaParam, string pSyGrupy,
+         string pNaGrupy, string pTekstParam, string pDodOpisParam, string pTabelaListaWartosci, string pStatus,
+         bool pAktywna, string pOper, System.DateTime pDataCzas)
+      {
+         ParGlob("PPParGlob", pOkresO, pSyParam, pTyp, pNaParam, pSyGrupy, pNaGrupy, pTekstParam, pDodOpisParam,
+            pTabelaListaWartosci, pStatus, pAktywna, pOper, pDataCzas);
+      }
+
+      private static void ParGlob(string tabela, int pOkresO, string pSyParam, char pTyp, string pNaParam,
+         string pSyGrupy, string pNaGrupy, string pTekstParam, string pDodOpisParam, string pTabelaListaWartosci,
+         string pStatus, bool pAktywna, string pOper, System.DateTime pDataCzas)
+      {
+         // @12 to TabelaListaWartosci, której FKParGlob nie ma.
+         string lista = pTabelaListaWartosci == null ? "" : ", TabelaListaWartosci";
+         string wartosc = pTabelaListaWartosci == null ? "" : ", @12";
+         string sql =
+            @"if not exists
+               (select * from " + tabela + @" where OkresO=@0 and SyParam=@1)
+                 insert into " + tabela + @" (OkresO, SyParam, Typ, NaParam, SyGrupy, NaGrupy, TekstParam, DodOpisParam" + lista + @",
+                                    Status, Aktywna, Oper, DataCzas)
+                 values (@0, @1, @2, @3, @4, @5, @6, @7" + wartosc + @", @8, @9, @10, @11)
+            else
+            if not exists
+               (select * from " + tabela + @" where OkresO=@0 and SyParam=@1 and Typ=@2 and NaParam=@3 and SyGrupy=@4
+                              and NaGrupy=@5 and DodOpisParam=@7)
+                update " + tabela + @" set Typ=@2, NaParam=@3, SyGrupy=@4, NaGrupy=@5, DodOpisParam=@7, Oper=@10, DataCzas=@11
+                  where OkresO=@0 and SyParam=@1";
+         try
+         {
+            baza.PolBezW(sql,
+                        pOkresO, DbType.Int16, 2,
+                        pSyParam, DbType.AnsiString, pSyParam.Length,
+                        pTyp, DbType.AnsiStringFixedLength, 1,
+                        pNaParam, DbType.AnsiString, pNaParam.Length,
+                        pSyGrupy, DbType.AnsiString, pSyGrupy.Length,
+                        pNaGrupy, DbType.AnsiString, pNaGrupy.Length,
+                        pTekstParam, DbType.AnsiString, pTekstParam.Length,
+                        pDodOpisParam, DbType.AnsiString, pDodOpisParam.Length,
+                        pStatus, DbType.AnsiString, pStatus.Length,
+                        pAktywna, DbType.Boolean, 1,
+                        pOper, DbType.AnsiString, pOper.Length,
+                        pDataCzas, DbType.DateTime, 4,
+                        pTabelaListaWartosci ?? "", DbType.AnsiString, (pTabelaListaWartosci ?? "").Length);
+         }
+         catch (System.Exception error)
+         {
+            ostatniKomunikat = error.Message + " " + tabela;
+            if (pokazujKomunikaty)
+               MessageBox.Show(ostatniKomunikat, tabela);
+         }
+      }
+
+      /// <summary>
+      /// Dopisuje symbol operacji VAT okresu; istniejącemu odświeża nazwę, gdy się różni.
+      /// </summary>
+      private static void FKVatSymbOperacji(int pOkresO, string pVatSymbOperacji, string pNzOperacji,
+         bool pCzyWpisInstalacyjny, string pOper)
+      {
+         const string sql =
+            @"if not exists
+               (select * from FKVatSymbOperacji where OkresO=@0 and VatSymbOperacji=@1)
+                 insert into FKVatSymbOperacji (OkresO, VatSymbOperacji, NzOperacji, CzyWpisInstalacyjny,
+                                    OperZaloz, DataCzasZaloz, Oper, DataCzas)
+                 values (@0, @1, @2, @3, @4, getdate(), @4, getdate())
+            else
+            if not exists
+               (select * from FKVatSymbOperacji where OkresO=@0 and VatSymbOperacji=@1 and NzOperacji=@2)
+                update FKVatSymbOperacji set NzOperacji=@2, Oper=@4, DataCzas=getdate()
+                  where OkresO=@0 and VatSymbOperacji=@1";
+         try
+         {
+            baza.PolBezW(sql,
+                        pOkresO, DbType.Int16, 2,
+                        pVatSymbOperacji, DbType.AnsiString, pVatSymbOperacji.Length,
+                        pNzOperacji, DbType.AnsiString, pNzOperacji.Length,
+                        pCzyWpisInstalacyjny, DbType.Boolean, 1,
+                        (pOper == null) ? (object)System.DBNull.Value : pOper, DbType.AnsiString, (pOper == null) ? 1 : pOper.Length);
+         }
+         catch (System.Exception error)
+         {
+            ostatniKomunikat = error.Message + " FKVatSymbOperacji";
+            if (pokazujKomunikaty)
+               MessageBox.Show(ostatniKomunikat, "FKVatSymbOperacji");
+         }
+      }
+
+      /// <summary>
+      /// Dopisuje składkę ZUS kodu ubezpieczenia od daty zmiany; istniejącej zmienia obowiązki
+      /// płatnika i ubezpieczonego, gdy się różnią.
+      /// </summary>
+      internal static void KPSlSklZUS(string pKodUbZUS, char pStatusUb, string pTypSkladki, System.DateTime pDataZmiany,
+         char pObowPlatnik, char pObowUbezp)
+      {
+         const string sql =
+            @"if not exists
+               (select * from KPSlSklZUS where KodUbZUS=@0 and StatusUb=@1 and TypSkladki=@2 and DataZmiany=@3)
+                 insert into KPSlSklZUS (KodUbZUS, StatusUb, TypSkladki, DataZmiany, ObowPlatnik, ObowUbezp, Oper, DataCzas)
+                 values (@0, @1, @2, @3, @4, @5, 'Instalacja', getdate())
+            else
+            if not exists
+               (select * from KPSlSklZUS where KodUbZUS=@0 and StatusUb=@1 and TypSkladki=@2 and DataZmiany=@3
+                              and ObowPlatnik=@4 and ObowUbezp=@5)
+                update KPSlSklZUS set ObowPlatnik=@4, ObowUbezp=@5, Oper='Instalacja', DataCzas=getdate()
+                  where KodUbZUS=@0 and StatusUb=@1 and TypSkladki=@2 and DataZmiany=@3";
+         try
+         {
+            baza.PolBezW(sql,
+                        pKodUbZUS, DbType.AnsiString, pKodUbZUS.Length,
+                        pStatusUb, DbType.AnsiStringFixedLength, 1,
+                        pTypSkladki, DbType.AnsiString, pTypSkladki.Length,
+                        pDataZmiany, DbType.DateTime, 4,
+                        pObowPlatnik, DbType.AnsiStringFixedLength, 1,
+                        pObowUbezp, DbType.AnsiStringFixedLength, 1);
+         }
+         catch (System.Exception error)
+         {
+            ostatniKomunikat = error.Message + " KPSlSklZUS";
+            if (pokazujKomunikaty)
+               MessageBox.Show(ostatniKomunikat, "KPSlSklZUS");
+         }
+      }
+
+      /// <summary>
+      /// Definicje pól formularzy podatkowych okresu, skopiowane z ostatniego wcześniejszego okresu,
+      /// który je ma; okres, który już ma definicje, zostaje bez zmian.
+      /// </summary>
+      private static void SkopiujFKFormularzePodatkowePozDef(int pOkres)
+      {
+         const string sql =
+            @"if not exists (select * from FKFormularzePodatkowePozDef where OkresO=@0)
+                 insert into FKFormularzePodatkowePozDef (OkresO, SymbolDeklaracji, Rok, NumerWzoru, NazwaPola, NumerPola,
+                                    OpisPola, TypWartosci, RokObOd, McObOd, WzorzecSumyVat, SySumyVat, LpSumyWgStawek, Oper, DataCzas)
+                 select @0, SymbolDeklaracji, Rok, NumerWzoru, NazwaPola, NumerPola,
+                        OpisPola, TypWartosci, RokObOd, McObOd, WzorzecSumyVat, SySumyVat, LpSumyWgStawek, 'Instalacja', getdate()
+                   from FKFormularzePodatkowePozDef
+                  where OkresO = (select max(OkresO) from FKFormularzePodatkowePozDef where OkresO<@0)";
+         baza.PolBezW(sql, pOkres, DbType.Int16, 2);
+      }
+
+      /// <summary>
+      /// Kwoty do dekretacji okresu to dane produktu, których źródła nie pokazują: nic nie jest
+      /// zapisywane (wywołujący niczego nie oczekuje).
+      /// </summary>
+      private static void WpiszFKKwotyDoDekretacji(int pOkres)
+      {
+      }
+
+      /// <summary>
+      /// Składnik odroczenia podatku 2022 (kodSkladnika) to dane produktu, których źródła nie
+      /// pokazują: nic nie jest zapisywane (wywołujący niczego nie oczekuje).
+      /// </summary>
+      public static void DopiszKodOdroczenia2022(DostepBd baza, string kodSkladnika)
+      {
+      }
+
+      // Dane instalacyjne wersji 5.56-5.80 to dane produktu, których źródła nie pokazują: nic nie
+      // jest zapisywane, a wynik true pozwala krokowi wersji iść dalej.
+
+      public static bool DopiszWersja5_56(DostepBd baza)
+      {
+         return true;
+      }
+
+      public static bool DopiszWersja5_59(DostepBd baza)
+      {
+         return true;
+      }
+
+      public static bool DopiszWersja5_67(DostepBd baza)
+      {
+         return true;
+      }
+
+      public static bool DopiszWersja5_69(DostepBd baza)
+      {
+         return true;
+      }
+
+      public static bool DopiszWersja5_78(DostepBd baza)
+      {
+         return true;
+      }
+
+      public static bool DopiszWersja5_80(DostepBd baza)
+      {
+         return true;
+      }
    }
 }

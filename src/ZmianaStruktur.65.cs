@@ -738,7 +738,7 @@ namespace Infra.Narzedzia
                     kluczeObce.Add(fkTabeli[i]);
                     nazwyTabel.Add(tabPol[0].Trim());
                 }
-                DefKolumnyTabeli kK = analBazy.DajDefKolumnyTabeli(tabPol[0].Trim(), tabPol[1].Trim());
+                DefPolTabeli kK = analBazy.DajDefKolumnyTabeli(tabPol[0].Trim(), tabPol[1].Trim());
 
                 // The current nullability is written out explicitly in ALTER COLUMN, so the
                 // widened column keeps its NULL or NOT NULL setting instead of falling back to the

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Infra.Bazy;
 using Infra.Formy;
@@ -329,6 +332,81 @@ namespace Infra.Narzedzia
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Doprowadza bazę od zapisanej wersji do newL1.newL2: skrypty 1.1-1.4, a potem każdy krok
+        /// WersjaX_Y po kolei przez Wywolanie (newNrProc to górny numer procedur wczytywanych w
+        /// kroku). Rejestr procedur w XWersjaDb zakłada InitXWersjaDB, gdy tabela ma już układ z
+        /// ModulDll (od 1.6), a procedury czyta się z pliku PLIK w bieżącym katalogu. Nieudany krok
+        /// kończy zmianę wyjątkiem z jego komunikatem.
+        /// </summary>
+        public static void ZmianaStruktury(int newL1, int newL2, int newNrProc, DostepBd baza)
+        {
+            ZmianaStruktur zs = new ZmianaStruktur();
+            zs.baza = baza;
+            zs.analBazy = new AnalizaBazySql(baza);
+            zs.splash = new SplashDialog("Zmiana struktur", "");
+            DaneInstalacyjne.baza = baza;
+            DataSet procedury = new DataSet();
+            procedury.ReadXml(Environment.CurrentDirectory + "\\" + PLIK);
+            dtProcki = procedury.Tables[0];
+
+            int wersjaL1 = 0, wersjaL2 = 0, wersjaProc = 0;
+            string sSQL;
+            zs.analBazy.DajWersjeDb(ref wersjaL1, ref wersjaL2);
+            if (wersjaL1 * 100 + wersjaL2 < 101) { DajStringSql1_1(out sSQL); zs.Zmiana(ref wersjaL1, ref wersjaL2, 1, 1, sSQL); }
+            if (wersjaL1 * 100 + wersjaL2 < 102) { DajStringSql1_2(out sSQL); zs.Zmiana(ref wersjaL1, ref wersjaL2, 1, 2, sSQL); }
+            if (wersjaL1 * 100 + wersjaL2 < 103) { DajStringSql1_3(out sSQL); zs.Zmiana(ref wersjaL1, ref wersjaL2, 1, 3, sSQL); }
+            if (wersjaL1 * 100 + wersjaL2 < 104) { DajStringSql1_4(out sSQL); zs.Zmiana(ref wersjaL1, ref wersjaL2, 1, 4, sSQL); }
+            // skrypty 1.1-1.4 same zapisują swoją wersję
+            zs.analBazy.DajWersjeDb(ref wersjaL1, ref wersjaL2);
+
+            bool zainicjowana = false;
+            foreach (KeyValuePair<int, MethodInfo> krok in KrokiWersji())
+            {
+                if (krok.Key > newL1 * 100 + newL2)
+                    break;
+                if (krok.Key > 106 && !zainicjowana)
+                {
+                    zs.InitXWersjaDB();
+                    zainicjowana = true;
+                }
+                Wersjax_y wersja = (Wersjax_y)Delegate.CreateDelegate(typeof(Wersjax_y), zs, krok.Value);
+                zs.Wywolanie(ref wersjaL1, ref wersjaL2, ref wersjaProc, newL1, newL2, newNrProc, newL2, krok.Key / 100, krok.Key % 100, wersja);
+            }
+            zs.splash.Close();
+        }
+
+        /// <summary>
+        /// Kroki WersjaX_Y według wersji x * 100 + y (jak w Wywolanie), rosnąco.
+        /// </summary>
+        private static SortedList<int, MethodInfo> KrokiWersji()
+        {
+            SortedList<int, MethodInfo> kroki = new SortedList<int, MethodInfo>();
+            foreach (MethodInfo m in typeof(ZmianaStruktur).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic))
+            {
+                Match w = Regex.Match(m.Name, @"^Wersja(\d+)_(\d+)$");
+                if (w.Success)
+                    kroki.Add(int.Parse(w.Groups[1].Value) * 100 + int.Parse(w.Groups[2].Value), m);
+            }
+            return kroki;
+        }
+
+        /// <summary>
+        /// Aktualizacja dll w bazie: wiersz XWersjaDb tej biblioteki (ModulDll = nazwa dll) dostaje
+        /// jej wersję AnalizaBazySql.WERSJAL1.WERSJAL2 i datę; brakujący wiersz jest dopisywany.
+        /// </summary>
+        private void WpiszDLLdoSQL()
+        {
+            string modul = typeof(ZmianaStruktur).Assembly.GetName().Name;
+            baza.PolBezW(@"if exists (select * from XWersjaDb where ModulDll=@0)
+    update XWersjaDb set Numer1=@1, Numer2=@2, DataAktual=getdate() where ModulDll=@0
+else
+    insert into XWersjaDb (ModulDll, Numer1, Numer2, Oper, DataAktual) values (@0, @1, @2, '', getdate())",
+                modul, DbType.AnsiString, modul.Length,
+                AnalizaBazySql.WERSJAL1, DbType.Int16, 2,
+                AnalizaBazySql.WERSJAL2, DbType.Int16, 2);
         }
 
         #region metody statyczne zwracajace zapytania SQL

@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.Linq;
+using Infra.Narzedzia;
+using Xunit;
+
+namespace Narzedzia.Tests
+{
+    // Zmiana struktur bazy przez AnalizaBazySql.DajWersjeBazy, jak na starcie programu.
+    public class ZmianaStrukturTests : IDisposable
+    {
+        private const string KolumnyWersji = "ModulDll varchar, Numer1 smallint, Numer2 smallint, Oper varchar, DataAktual datetime";
+        private readonly SerwerTestowy s = new SerwerTestowy();
+        private readonly string katalog = Environment.CurrentDirectory;
+
+        public ZmianaStrukturTests()
+        {
+            AnalizaBazySql.pokazujKomunikaty = false;
+            ZmianaStruktur.pokazujKomunikaty = false;
+            AnalizaBazySql.ostatniKomunikat = "";
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+        }
+
+        public void Dispose()
+        {
+            Environment.CurrentDirectory = katalog;
+            s.Dispose();
+        }
+
+        /// <summary>Baza w wersji 6.nr2, z rejestrem procedur PROC na numerze nrProc.</summary>
+        private void BazaWWersji(int nr2, int nrProc)
+        {
+            s.Serwer.DodajOdpowiedz("TABLE_NAME = 'XWersjaDb'", "ORDINAL_POSITION int, COLUMN_NAME varchar, DATA_TYPE varchar, CHARACTER_MAXIMUM_LENGTH int, NUMERIC_PRECISION tinyint, NUMERIC_SCALE int, COLUMN_DEFAULT nvarchar, IS_NULLABLE varchar, IS_IDENTITY int",
+                "1 | ModulDll | varchar | 10 | NULL | NULL | NULL | NO | 0");
+            string wersja = " | 6 | " + nr2 + " |  | 2024-01-01", proc = "PROC | " + nrProc + " | 0 |  | 2024-01-01";
+            s.Serwer.DodajOdpowiedz("where ModulDll=''", KolumnyWersji, wersja);
+            s.Serwer.DodajOdpowiedz("where ModulDll='PROC'", KolumnyWersji, proc);
+            s.Serwer.DodajOdpowiedz("SELECT * FROM XWersjaDB", KolumnyWersji, wersja, proc);
+        }
+
+        private int Pozycja(string fragment)
+        {
+            return s.Zapisy.FindIndex(z => z.Tekst.Contains(fragment));
+        }
+
+        [Fact]
+        public void StarszaBaza_KrokiPoKolei_WersjaZapisanaPoKazdym()
+        {
+            BazaWWersji(4, 0);
+            int l1 = 0, l2 = 0;
+            DateTime data;
+
+            new AnalizaBazySql(s.Baza).DajWersjeBazy(ref l1, ref l2, out data);
+
+            Assert.Equal("", AnalizaBazySql.ostatniKomunikat);
+            Assert.Equal(-1, Pozycja("alter table EMDokOper alter column DowodKth"));
+            int krok605 = Pozycja("alter table EMPozR add IdEmSlJeMiWydania");
+            int wersja605 = Pozycja("update XWersjaDb set Numer1=6, Numer2=5");
+            int krok606 = Pozycja("alter table EMParGlob add TypParam");
+            int wersja606 = Pozycja("update XWersjaDb set Numer1=6, Numer2=6");
+            Assert.True(0 < krok605 && krok605 < wersja605 && wersja605 < krok606 && krok606 < wersja606);
+            Assert.Contains("where ModulDll=''", s.Zapisy[wersja606].Tekst);
+            Assert.Equal(2, s.Z("update XWersjaDb set Numer1=0, DataAktual=getdate(), ModulDll='PROC'").Count);
+            Assert.Equal(2, s.Z("UPDATE XWersjaDB SET Numer1=0 WHERE ModulDll='PROC'").Count);
+        }
+
+        [Fact]
+        public void NieudanyKrok_KonczyZmianeZKomunikatem()
+        {
+            BazaWWersji(4, 0);
+            s.Serwer.DodajBlad("alter table EMPozR", "Invalid column");
+            int l1 = 0, l2 = 0;
+            DateTime data;
+
+            new AnalizaBazySql(s.Baza).DajWersjeBazy(ref l1, ref l2, out data);
+
+            Assert.Equal("Nie powiodła się zmiana struktur tabel do wersji 6.5", AnalizaBazySql.ostatniKomunikat);
+            Assert.Empty(s.Z("update XWersjaDb set Numer1=6"));
+            Assert.Empty(s.Z("EMParGlob"));
+        }
+
+        [Fact]
+        public void BazaWWersjiProgramu_ZadenKrok()
+        {
+            BazaWWersji(6, 0);
+            int l1 = 0, l2 = 0;
+            DateTime data;
+
+            new AnalizaBazySql(s.Baza).DajWersjeBazy(ref l1, ref l2, out data);
+
+            Assert.Equal(6, l1);
+            Assert.Equal(6, l2);
+            Assert.All(s.Zapisy, z => Assert.StartsWith("select", z.Tekst.Trim(), StringComparison.OrdinalIgnoreCase));
+        }
+
+        [Fact]
+        public void Procedury_PowyzejZapisanegoNumeruDoNumeruKroku()
+        {
+            string tmp = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(tmp);
+            string xml = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SQL2.XML"));
+            string wiersze = "";
+            foreach (int nr in new[] { 1, 2, 3, 221 })
+                wiersze += "<Procedura><NrLog>6</NrLog><NrTab>6</NrTab><NrProc>" + nr + "</NrProc><NzProc>P" + nr +
+                           "</NzProc><TextProc>create procedure P" + nr + " as select " + nr + "</TextProc><ProcFun>PROCEDURE</ProcFun></Procedura>";
+            File.WriteAllText(Path.Combine(tmp, "SQL2.XML"), xml.Replace("</Procedury>", wiersze + "</Procedury>"));
+            Environment.CurrentDirectory = tmp;
+            BazaWWersji(5, 1);
+            int l1 = 0, l2 = 0;
+            DateTime data;
+
+            new AnalizaBazySql(s.Baza).DajWersjeBazy(ref l1, ref l2, out data);
+
+            Assert.Equal(new[] { "create procedure P2 as select 2", "create procedure P3 as select 3" },
+                s.Z("create procedure").Select(z => z.Tekst).ToArray());
+            Assert.Contains("DROP PROCEDURE P2", s.Z("IF OBJECT_ID('P2')")[0].Tekst);
+            Assert.Equal("zatwierdzona", s.Z("UPDATE XWersjaDB SET Numer1=3 WHERE ModulDll='PROC'")[0].Transakcja);
+        }
+    }
+}
