@@ -16,6 +16,7 @@ namespace Narzedzia.Tests
             ObslugaConfigFile.ZapiszKlucz("TestKlucz", "druga");
 
             Assert.Equal("druga", ObslugaConfigFile.OdczytajKlucz("TestKlucz"));
+            Assert.Equal("z pliku", ObslugaConfigFile.OdczytajKlucz("KluczStartowy"));
         }
 
         [Fact]
