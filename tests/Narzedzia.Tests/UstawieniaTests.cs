@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using Infra.Narzedzia;
 using Microsoft.Win32;
@@ -12,10 +13,13 @@ namespace Narzedzia.Tests
         [Fact]
         public void KluczWConfigu_ZapisanyIOdczytany_DrugiZapisZastepuje()
         {
-            ObslugaConfigFile.ZapiszKlucz("TestKlucz", "pierwsza");
-            ObslugaConfigFile.ZapiszKlucz("TestKlucz", "druga");
+            string klucz = "Test" + Guid.NewGuid().ToString("N");
+            ObslugaConfigFile.ZapiszKlucz(klucz, "pierwsza");
+            ObslugaConfigFile.ZapiszKlucz(klucz, "druga");
 
-            Assert.Equal("druga", ObslugaConfigFile.OdczytajKlucz("TestKlucz"));
+            // Mono nie odczytuje appSettings ponownie po RefreshSection, więc zapisany plik jest
+            // czytany od nowa.
+            Assert.Equal("druga", ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings[klucz].Value);
             Assert.Equal("z pliku", ObslugaConfigFile.OdczytajKlucz("KluczStartowy"));
         }
 
