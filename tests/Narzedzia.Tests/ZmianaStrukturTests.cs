@@ -38,6 +38,15 @@ namespace Narzedzia.Tests
             s.Serwer.DodajOdpowiedz("SELECT * FROM XWersjaDB", KolumnyWersji, wersja, proc);
         }
 
+        /// <summary>Program na starcie: odczyt wersji bazy i zmiana struktur starszej bazy.</summary>
+        private int[] DajWersjeBazy()
+        {
+            int l1 = 0, l2 = 0;
+            DateTime data;
+            new AnalizaBazySql(s.Baza).DajWersjeBazy(ref l1, ref l2, out data);
+            return new[] { l1, l2 };
+        }
+
         private int Pozycja(string fragment)
         {
             return s.Zapisy.FindIndex(z => z.Tekst.Contains(fragment));
@@ -47,10 +56,7 @@ namespace Narzedzia.Tests
         public void StarszaBaza_KrokiPoKolei_WersjaZapisanaPoKazdym()
         {
             BazaWWersji(4, 0);
-            int l1 = 0, l2 = 0;
-            DateTime data;
-
-            new AnalizaBazySql(s.Baza).DajWersjeBazy(ref l1, ref l2, out data);
+            DajWersjeBazy();
 
             Assert.Equal("", AnalizaBazySql.ostatniKomunikat);
             Assert.Equal(-1, Pozycja("alter table EMDokOper alter column DowodKth"));
@@ -69,10 +75,7 @@ namespace Narzedzia.Tests
         {
             BazaWWersji(4, 0);
             s.Serwer.DodajBlad("alter table EMPozR", "Invalid column");
-            int l1 = 0, l2 = 0;
-            DateTime data;
-
-            new AnalizaBazySql(s.Baza).DajWersjeBazy(ref l1, ref l2, out data);
+            DajWersjeBazy();
 
             Assert.Equal("Nie powiodła się zmiana struktur tabel do wersji 6.5", AnalizaBazySql.ostatniKomunikat);
             Assert.Empty(s.Z("update XWersjaDb set Numer1=6"));
@@ -83,13 +86,9 @@ namespace Narzedzia.Tests
         public void BazaWWersjiProgramu_ZadenKrok()
         {
             BazaWWersji(6, 0);
-            int l1 = 0, l2 = 0;
-            DateTime data;
+            int[] wersja = DajWersjeBazy();
 
-            new AnalizaBazySql(s.Baza).DajWersjeBazy(ref l1, ref l2, out data);
-
-            Assert.Equal(6, l1);
-            Assert.Equal(6, l2);
+            Assert.Equal(new[] { 6, 6 }, wersja);
             Assert.All(s.Zapisy, z => Assert.StartsWith("select", z.Tekst.Trim(), StringComparison.OrdinalIgnoreCase));
         }
 
@@ -106,10 +105,7 @@ namespace Narzedzia.Tests
             File.WriteAllText(Path.Combine(tmp, "SQL2.XML"), xml.Replace("</Procedury>", wiersze + "</Procedury>"));
             Environment.CurrentDirectory = tmp;
             BazaWWersji(5, 1);
-            int l1 = 0, l2 = 0;
-            DateTime data;
-
-            new AnalizaBazySql(s.Baza).DajWersjeBazy(ref l1, ref l2, out data);
+            DajWersjeBazy();
 
             Assert.Equal(new[] { "create procedure P2 as select 2", "create procedure P3 as select 3" },
                 s.Z("create procedure").Select(z => z.Tekst).ToArray());
