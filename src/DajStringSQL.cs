@@ -7,8 +7,8 @@ namespace Infra.Narzedzia
     /// <summary>
     /// Tworzy skrypty T-SQL zmian struktury tabel dla AnalizaBazySql. Kawałki z końcówką E idą do
     /// jednego skryptu, który zaczyna DajStartSQLErrorTran, po każdym kawałku sprawdza błąd
-    /// (DodajErrorDoE) i kończy DajEndSQLErrorTran: zatwierdza tylko wtedy, gdy żaden kawałek się
-    /// nie powiódł. Tabela T ma dziennik zmian w tabeli T_LOG (kolumny T oraz Akcja i LogId,
+    /// (DodajErrorDoE) i kończy DajEndSQLErrorTran: zatwierdza tylko wtedy, gdy wszystkie kawałki się
+    /// powiodły. Tabela T ma dziennik zmian w tabeli T_LOG (kolumny T oraz Akcja i LogId,
     /// klucz: klucz T, Oper, DataCzas, Akcja, LogId), wypełniany przez wyzwalacz T_LOG_TRG.
     /// </summary>
     public class DajStringSQL
