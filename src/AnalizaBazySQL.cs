@@ -147,7 +147,7 @@ namespace Infra.Narzedzia
                     while (reader.Read())
                     {
                         // otwórz plik na lokalnym dysku
-                        fs = new FileStream(pBackupFileName, FileMode.OpenOrCreate, FileAccess.Write);
+                        fs = new FileStream(pBackupFileName, FileMode.Create, FileAccess.Write);
                         bw = new BinaryWriter(fs);
                         startIndex = 0;
                         // odczytaj blok danych

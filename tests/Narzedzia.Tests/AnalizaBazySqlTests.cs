@@ -133,6 +133,7 @@ namespace Narzedzia.Tests
             string plik = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".bak");
             byte[] kopia = Enumerable.Range(0, 250).Select(i => (byte)i).ToArray();
             s.Serwer.DodajOdpowiedz("SELECT BulkColumn FROM OPENROWSET", "BulkColumn varbinary", BitConverter.ToString(kopia).Replace("-", ""));
+            File.WriteAllBytes(plik, new byte[700]);
 
             Assert.True(analiza.BackupDataBase("Infra", plik, false, false));
             Assert.True(analiza.BackupDataBase("Infra", "D:\\kopie\\Infra.bak", false, true));
@@ -141,6 +142,53 @@ namespace Narzedzia.Tests
             File.Delete(plik);
             Assert.Equal(new object[] { "Infra", "D:\\kopie\\Infra.bak" }, s.Z("backup database @0 to disk = @1").Last().Wartosci());
             Assert.Single(s.Z("CREATE TABLE _Tymczasowa (Plik image)"));
+        }
+
+        /// <summary>SQL.TXT w katalogu bieżącym, procedury zapisane w bazie pod numerem 2.</summary>
+        private bool ZmienWersjeProc(int wersjaDo)
+        {
+            string katalog = Environment.CurrentDirectory, tmp = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(tmp);
+            File.WriteAllText(Path.Combine(tmp, "SQL.TXT"), "--Release 5\n-->>WERSJA<<1\ncreate procedure P1 as select 1\ngo\n-->>WERSJA<<2\ncreate procedure P2 as select 2\ngo\n" +
+                "-->>WERSJA<<3\ncreate procedure P3 as select 3\ngo\ncreate procedure P3b as select 3\ngo\n-->>WERSJA<<4\ncreate procedure P4 as select 4\ngo\n" +
+                "-->>WERSJA<<5\ncreate procedure P5 as select 5\ngo\n");
+            s.Serwer.DodajOdpowiedz("TABLE_NAME = 'XWersjaDb'", "ORDINAL_POSITION int, COLUMN_NAME varchar, DATA_TYPE varchar, CHARACTER_MAXIMUM_LENGTH int, NUMERIC_PRECISION tinyint, NUMERIC_SCALE int, COLUMN_DEFAULT nvarchar, IS_NULLABLE varchar, IS_IDENTITY int",
+                "1 | ModulDll | varchar | 10 | NULL | NULL | NULL | NO | 0");
+            s.Serwer.DodajOdpowiedz("where ModulDll='PROC'", "ModulDll varchar, Numer1 smallint", "PROC | 2");
+            Environment.CurrentDirectory = tmp;
+            try
+            {
+                return analiza.ZmienWersjeProc(wersjaDo);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = katalog;
+                Directory.Delete(tmp, true);
+            }
+        }
+
+        [Fact]
+        public void ProceduryZSQLTXT_WersjePowyzejZapisanejDoDocelowej_WJednejTransakcji()
+        {
+            Assert.True(ZmienWersjeProc(4));
+
+            Assert.Equal(new[] { "create procedure P3 as select 3", "create procedure P3b as select 3", "create procedure P4 as select 4" },
+                s.Z("create procedure").Select(z => z.Tekst.Trim()).ToArray());
+            Assert.Equal((short)4, s.Z("UPDATE XWersjaDB SET Numer1=@0").Single().Wartosci()[0]);
+            Assert.All(s.Z("create procedure").Concat(s.Z("UPDATE XWersjaDB")), z => Assert.Equal("zatwierdzona", z.Transakcja));
+            Assert.Equal("", AnalizaBazySql.ostatniKomunikat);
+        }
+
+        [Fact]
+        public void ProceduryZSQLTXT_OdrzuconyKawalek_WycofujeWszystko()
+        {
+            s.Serwer.DodajBlad("create procedure P4", "Incorrect syntax");
+
+            ZmienWersjeProc(4);
+
+            Assert.Contains("Incorrect syntax", AnalizaBazySql.ostatniKomunikat);
+            Assert.Empty(s.Z("UPDATE XWersjaDB"));
+            Assert.All(s.Z("create procedure"), z => Assert.Equal("wycofana", z.Transakcja));
         }
 
         [Fact]
