@@ -106,7 +106,7 @@ namespace Narzedzia.Tests
         {
             s.Serwer.DodajOdpowiedz("INFORMATION_SCHEMA.TABLES", "TABLE_NAME varchar", "KPKOP", "XKOP", "XKOP_LOG");
             s.Serwer.DodajOdpowiedz("INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = 'KPKOP'",
-                "ORDINAL_POSITION int, COLUMN_NAME varchar, DATA_TYPE varchar, CHARACTER_MAXIMUM_LENGTH int, NUMERIC_PRECISION tinyint, NUMERIC_SCALE int, COLUMN_DEFAULT nvarchar, IS_NULLABLE varchar, IS_IDENTITY int",
+                SerwerTestowy.KolumnyDefinicjiPol,
                 "1 | NrEwid | int | NULL | 10 | 0 | NULL | NO | 0",
                 "2 | ImieOjca | varchar | 15 | NULL | NULL | NULL | YES | 0",
                 "3 | Zdjecie | image | 2147483647 | NULL | NULL | NULL | YES | 0",
@@ -152,8 +152,7 @@ namespace Narzedzia.Tests
             File.WriteAllText(Path.Combine(tmp, "SQL.TXT"), "--Release 5\n-->>WERSJA<<1\ncreate procedure P1 as select 1\ngo\n-->>WERSJA<<2\ncreate procedure P2 as select 2\ngo\n" +
                 "-->>WERSJA<<3\ncreate procedure P3 as select 3\ngo\ncreate procedure P3b as select 3\ngo\n-->>WERSJA<<4\ncreate procedure P4 as select 4\ngo\n" +
                 "-->>WERSJA<<5\ncreate procedure P5 as select 5\ngo\n");
-            s.Serwer.DodajOdpowiedz("TABLE_NAME = 'XWersjaDb'", "ORDINAL_POSITION int, COLUMN_NAME varchar, DATA_TYPE varchar, CHARACTER_MAXIMUM_LENGTH int, NUMERIC_PRECISION tinyint, NUMERIC_SCALE int, COLUMN_DEFAULT nvarchar, IS_NULLABLE varchar, IS_IDENTITY int",
-                "1 | ModulDll | varchar | 10 | NULL | NULL | NULL | NO | 0");
+            s.XWersjaDbZModulDll();
             s.Serwer.DodajOdpowiedz("where ModulDll='PROC'", "ModulDll varchar, Numer1 smallint", "PROC | 2");
             Environment.CurrentDirectory = tmp;
             try

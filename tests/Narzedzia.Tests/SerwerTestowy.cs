@@ -28,7 +28,16 @@ namespace Narzedzia.Tests
             get { return "Data Source=127.0.0.1," + Serwer.Port + ";Initial Catalog=Infra;User ID=sa;Password=x;Encrypt=false;Pooling=false"; }
         }
 
+        /// <summary>The columns of the INFORMATION_SCHEMA.COLUMNS query that reads a table's fields.</summary>
+        public const string KolumnyDefinicjiPol = "ORDINAL_POSITION int, COLUMN_NAME varchar, DATA_TYPE varchar, CHARACTER_MAXIMUM_LENGTH int, NUMERIC_PRECISION tinyint, NUMERIC_SCALE int, COLUMN_DEFAULT nvarchar, IS_NULLABLE varchar, IS_IDENTITY int";
+
         public List<Zapis> Zapisy { get { return Serwer.Zapisy; } }
+
+        /// <summary>XWersjaDb in the layout with ModulDll (one row a module, PROC among them).</summary>
+        public void XWersjaDbZModulDll()
+        {
+            Serwer.DodajOdpowiedz("TABLE_NAME = 'XWersjaDb'", KolumnyDefinicjiPol, "1 | ModulDll | varchar | 10 | NULL | NULL | NULL | NO | 0");
+        }
 
         /// <summary>The statements whose text contains fragment (case ignored).</summary>
         public List<Zapis> Z(string fragment)

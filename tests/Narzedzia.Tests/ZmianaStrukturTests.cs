@@ -30,8 +30,7 @@ namespace Narzedzia.Tests
         /// <summary>Baza w wersji 6.nr2, z rejestrem procedur PROC na numerze nrProc.</summary>
         private void BazaWWersji(int nr2, int nrProc)
         {
-            s.Serwer.DodajOdpowiedz("TABLE_NAME = 'XWersjaDb'", "ORDINAL_POSITION int, COLUMN_NAME varchar, DATA_TYPE varchar, CHARACTER_MAXIMUM_LENGTH int, NUMERIC_PRECISION tinyint, NUMERIC_SCALE int, COLUMN_DEFAULT nvarchar, IS_NULLABLE varchar, IS_IDENTITY int",
-                "1 | ModulDll | varchar | 10 | NULL | NULL | NULL | NO | 0");
+            s.XWersjaDbZModulDll();
             string wersja = " | 6 | " + nr2 + " |  | 2024-01-01", proc = "PROC | " + nrProc + " | 0 |  | 2024-01-01";
             s.Serwer.DodajOdpowiedz("where ModulDll=''", KolumnyWersji, wersja);
             s.Serwer.DodajOdpowiedz("where ModulDll='PROC'", KolumnyWersji, proc);
