@@ -19,17 +19,17 @@ namespace Infra.Narzedzia
             // The insert and update stamp the row with 'Instalacja' and the server time, so seeded
             // rows can be told apart from rows a user edits.
             string insertUpdate = @"if not exists
-   (select * from FKKartotekiWzorceSzablony where OkresO=@0, Operator=@1, WzrKartSymb=@2, KartKol=@3, KartWiersz=@4)
+   (select * from FKKartotekiWzorceSzablony where OkresO=@0 and Operator=@1 and WzrKartSymb=@2 and KartKol=@3 and KartWiersz=@4)
      insert into FKKartotekiWzorceSzablony (OkresO, Operator, WzrKartSymb, KartKol, KartWiersz, NrKolWyd, 
         OperZaloz, DataCzasZaloz, Oper, DataCzas)
      values (@5, @6, @7, @8, @9, @10, 'Instalacja', getdate(), 'Instalacja', getdate())
 else
 if not exists
-   (select * from FKKartotekiWzorceSzablony where OkresO=@11, Operator=@12, WzrKartSymb=@13, 
-                KartKol=@14, KartWiersz=@15, NrKolWyd=@16)
+   (select * from FKKartotekiWzorceSzablony where OkresO=@11 and Operator=@12 and WzrKartSymb=@13 and
+                KartKol=@14 and KartWiersz=@15 and NrKolWyd=@16)
     update FKKartotekiWzorceSzablony set OkresO=@17, Operator=@18, WzrKartSymb=@19, KartKol=@20, 
                 KartWiersz=@21, NrKolWyd=@22
-      where OkresO=@23, Operator=@24, WzrKartSymb=@25, KartKol=@26, KartWiersz=@27";
+      where OkresO=@23 and Operator=@24 and WzrKartSymb=@25 and KartKol=@26 and KartWiersz=@27";
 
             // No exception leaves this method. A failure is only recorded in ostatniKomunikat, and
             // each call overwrites it, so after a batch of seed calls only the last error can
@@ -54,6 +54,12 @@ if not exists
                   , pKartWiersz, System.Data.DbType.Int16, 2
                   , pNrKolWyd, System.Data.DbType.Int16, 2
 
+                  , pOkresO, System.Data.DbType.Int16, 2
+                  , pOperator == null ? (object)System.DBNull.Value : (object)pOperator , System.Data.DbType.AnsiString, pOperator == null ? 1 : pOperator.Length
+                  , pWzrKartSymb == null ? (object)System.DBNull.Value : (object)pWzrKartSymb, System.Data.DbType.AnsiString, pWzrKartSymb == null ? 1 : pWzrKartSymb.Length
+                  , pKartKol, System.Data.DbType.Int16, 2
+                  , pKartWiersz, System.Data.DbType.Int16, 2
+                  , pNrKolWyd, System.Data.DbType.Int16, 2
                   , pOkresO, System.Data.DbType.Int16, 2
                   , pOperator == null ? (object)System.DBNull.Value : (object)pOperator , System.Data.DbType.AnsiString, pOperator == null ? 1 : pOperator.Length
                   , pWzrKartSymb == null ? (object)System.DBNull.Value : (object)pWzrKartSymb, System.Data.DbType.AnsiString, pWzrKartSymb == null ? 1 : pWzrKartSymb.Length
@@ -92,18 +98,18 @@ if not exists
             // The statement uses 28 placeholders, @0 to @27, and the argument list below has to
             // supply the same number in the same order.
             string insertUpdate = @"if not exists
-   (select * from FKObrotySaldaSelekcjaDef where OkresO=@0, Operator=@1, SelekcjaObrSaldaSymb=@2, SelekcjaSymbFun=@3, 
+   (select * from FKObrotySaldaSelekcjaDef where OkresO=@0 and Operator=@1 and SelekcjaSymbFun=@2 and SelekcjaObrSaldaSymb=@3 and
                 SelekcjaObrSymbPar=@4)
      insert into FKObrotySaldaSelekcjaDef (OkresO, Operator, SelekcjaSymbFun, SelekcjaObrSaldaSymb, 
                 SelekcjaObrSymbPar, SelekcjaObrWartPar, Oper, DataCzas)
      values (@5, @6, @7, @8, @9, @10, 'Instalacja', getdate())
 else
 if not exists
-   (select * from FKObrotySaldaSelekcjaDef where OkresO=@11, Operator=@12, SelekcjaSymbFun=@13, SelekcjaObrSaldaSymb=@14,
-                SelekcjaObrSymbPar=@15, SelekcjaObrWartPar=@16)
+   (select * from FKObrotySaldaSelekcjaDef where OkresO=@11 and Operator=@12 and SelekcjaSymbFun=@13 and SelekcjaObrSaldaSymb=@14 and
+                SelekcjaObrSymbPar=@15 and SelekcjaObrWartPar=@16)
     update FKObrotySaldaSelekcjaDef set OkresO=@17, Operator=@18, SelekcjaSymbFun=@19, SelekcjaObrSaldaSymb=@20, 
                 SelekcjaObrSymbPar=@21, SelekcjaObrWartPar=@22
-      where OkresO=@23, Operator=@24, SelekcjaObrSaldaSymb=@25, SelekcjaSymbFun=@26, SelekcjaObrSymbPar=@27";
+      where OkresO=@23 and Operator=@24 and SelekcjaSymbFun=@25 and SelekcjaObrSaldaSymb=@26 and SelekcjaObrSymbPar=@27";
 
             // Failures are swallowed and reported in the same way as in FKKartotekiWzorceSzablony,
             // so the seeding of other tables goes on after an error.
@@ -166,17 +172,17 @@ if not exists
             // An update happens only when the name or description differs. A change only to
             // CzyWpisInstalacyjny, with the other values equal, leaves the stored flag as it is.
             string insertUpdate = @"if not exists
-   (select * from FKObrotySaldaSelekcjaWyk where OkresO=@0, Operator=@1, SelekcjaObrSaldaSymb=@2, SelekcjaSymbFun=@3)
+   (select * from FKObrotySaldaSelekcjaWyk where OkresO=@0 and Operator=@1 and SelekcjaSymbFun=@2 and SelekcjaObrSaldaSymb=@3)
      insert into FKObrotySaldaSelekcjaWyk (OkresO, Operator, SelekcjaSymbFun, SelekcjaObrSaldaSymb, SelekcjaNzDef, 
             SelekcjaObrSaldaOpis, CzyWpisInstalacyjny, OperZaloz, DataCzasZaloz, Oper, DataCzas )
      values (@4, @5, @6, @7, @8, @9, @10, 'Instalacja', getdate(), 'Instalacja', getdate())
 else
 if not exists
-   (select * from FKObrotySaldaSelekcjaWyk where OkresO=@11, Operator=@12, SelekcjaSymbFun=@13, SelekcjaObrSaldaSymb=@14,
-            SelekcjaNzDef=@15, SelekcjaObrSaldaOpis=@16)
+   (select * from FKObrotySaldaSelekcjaWyk where OkresO=@11 and Operator=@12 and SelekcjaSymbFun=@13 and SelekcjaObrSaldaSymb=@14 and
+            SelekcjaNzDef=@15 and SelekcjaObrSaldaOpis=@16)
     update FKObrotySaldaSelekcjaWyk set OkresO=@17, Operator=@18, SelekcjaSymbFun=@19, SelekcjaObrSaldaSymb=@20, 
             SelekcjaNzDef=@21, SelekcjaObrSaldaOpis=@22, CzyWpisInstalacyjny=@23, DataCzas=getdate()
-      where OkresO=@24, Operator=@25, SelekcjaObrSaldaSymb=@26, SelekcjaSymbFun=@27";
+      where OkresO=@24 and Operator=@25 and SelekcjaSymbFun=@26 and SelekcjaObrSaldaSymb=@27";
 
             // An error here is recorded the same way as in the other seed methods and does not
             // stop the caller.
