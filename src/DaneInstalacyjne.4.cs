@@ -385,16 +385,20 @@
               // passed both checks.
               WpiszFKKwotyDoDekretacji(pOkres);
 
-              // Any exception from copying the tax form definitions is swallowed. With a debugger
-              // attached, execution stops here. Either way installation goes on and still returns
-              // true, and ostatniKomunikat is not set for this failure.
+              // An exception from copying the tax form definitions is recorded in
+              // ostatniKomunikat, as for the other writes. With a debugger attached, execution
+              // stops here. Either way installation goes on.
               try
                   {
                   SkopiujFKFormularzePodatkowePozDef(pOkres);
                   }
-              catch (Exception )
+              catch (Exception ex)
                   {
-                  System.Diagnostics.Debugger.Break();
+                  ostatniKomunikat = ex.Message + " FKFormularzePodatkowePozDef";
+                  if (pokazujKomunikaty)
+                      MessageBox.Show(ostatniKomunikat, "FKFormularzePodatkowePozDef");
+                  if (System.Diagnostics.Debugger.IsAttached)
+                      System.Diagnostics.Debugger.Break();
                   }
 
               // NFK parametry globalne                 
