@@ -36,9 +36,9 @@ namespace Infra.Narzedzia
                 string[] liniki = File.ReadAllLines(fileNameSettings);
                 foreach (string wiersz in liniki)
                 {
-                    // Lines are split on every '=', so a value containing '=' comes back cut at
-                    // its first '='; spaces around '=' stay part of the key and value.
-                    string[] para = wiersz.Split('=');
+                    // Lines are split on the first '=' only, so a value may itself contain '=';
+                    // spaces around '=' stay part of the key and value.
+                    string[] para = wiersz.Split(new char[] { '=' }, 2);
                     // The first matching line wins; lines without '=' are skipped.
                     if (para.Length > 1 && para[0] == klucz)  return para[1];
                 }
@@ -58,8 +58,8 @@ namespace Infra.Narzedzia
                 string[] liniki = File.ReadAllLines(fileNameSettings);
                 foreach (string wiersz in liniki)
                 {
-                    string[] para = wiersz.Split('=');
-                    // Lines with more than one '=' are dropped here, so they vanish from the file
+                    string[] para = wiersz.Split(new char[] { '=' }, 2);
+                    // Lines without '=' are dropped here, so they vanish from the file
                     // on the next save.
                     if (para.Length == 2) lista[para[0]] = para[1];
                 }
