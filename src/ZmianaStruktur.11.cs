@@ -463,7 +463,7 @@ create table FKRejestryJez (
 alter table FKRejestryJez
 	add constraint FKRejestryJez_PK primary key clustered 
     (OkresO, SyJezyka, RdRejestru, SyRejestru)   
-alter table FKRejestry
+alter table FKRejestryJez
 	add constraint FKRejestry_FKRejestryJez_FK1 foreign key 
         (OkresO, RdRejestru, SyRejestru)
 	 references FKRejestry (OkresO, RdRejestru, SyRejestru) 
