@@ -377,6 +377,29 @@ namespace Infra.Narzedzia
             pola.Add(new DefPolTabeli(9, "SySlowMA", "varchar", 3, 0, 0, "", true));
             if (!analBazy.DodajPolaDoTabeli("FKSchematyDefDU", pola)) return false;
 
+            // Existing rows keep their dictionary link on the debit side and are numbered within
+            // each scheme entry in SySlow order, so the new key below stays unique.
+            string przepisz = @"
+            update FKSchematyDefDU set SySlowWN = SySlow,
+                LpDUSymbol = (select count(*) from FKSchematyDefDU x
+                    where x.OkresO = FKSchematyDefDU.OkresO
+                    and x.SySchematu = FKSchematyDefDU.SySchematu
+                    and x.NrPozycjiKs = FKSchematyDefDU.NrPozycjiKs
+                    and x.NrDekretu = FKSchematyDefDU.NrDekretu
+                    and x.SySlow <= FKSchematyDefDU.SySlow)
+            ";
+            try
+            {
+                baza.PolBezW(przepisz);
+            }
+            catch (Exception e)
+            {
+                ostatniKomunikat = e.ToString();
+                if (pokazujKomunikaty)
+                    MessageBox.Show(ostatniKomunikat);
+                return false;
+            }
+
             // New primary key: (OkresO, SySchematu, NrPozycjiKs, NrDekretu, LpDUSymbol). Existing
             // rows must have distinct LpDUSymbol values within one scheme entry, or building the
             // key fails.
