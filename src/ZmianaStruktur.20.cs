@@ -74,10 +74,11 @@ namespace Infra.Narzedzia
             if (!this.analBazy.ZmienNazweKolumny("FKDekretyWaluta", "DekretTataKursuWN", "DekretDataKursuWN")) { return false; }
             if (!this.analBazy.ZmienNazweKolumny("FKDekretyWaluta", "RursRozlWN", "KursRozlWN")) { return false; }
             if (!this.analBazy.ZmienNazweKolumny("FKDekretyWaluta", "RursRozlMA", "KursRozlMA")) { return false; }
-            // Each XMedia row that still has IdMedia = '' gets a running number, 0, 1, 2 and so
-            // on, converted implicitly to varchar(3). For example, three rows sharing SySlow and
-            // SyKlucz get '0', '1' and '2', so they no longer collide under the new key. Because
-            // the cursor filters on '', rows numbered on an earlier run are left as they are.
+            // Each XMedia row that still has IdMedia = '' gets a running number within its SySlow
+            // and SyKlucz, 0, 1, 2 and so on, converted implicitly to varchar(3). For example,
+            // three rows sharing SySlow and SyKlucz get '0', '1' and '2', so they no longer
+            // collide under the new key. Because the cursor filters on '', rows numbered on an
+            // earlier run are left as they are.
             string polecenie = @"
                 Declare @licznik int
                 Declare @SySlow varchar(3), @SyKlucz varchar(15), @SyMedia varchar(15)
@@ -93,6 +94,8 @@ namespace Infra.Narzedzia
 
                 while @@fetch_status=0
                 begin
+	                select @licznik=count(*) from XMedia
+		                where SySlow=@SySlow and SyKlucz=@SyKlucz and IdMedia<>''
 	                update XMedia set IdMedia=@licznik 
 		                where SySlow=@SySlow and SyKlucz=@SyKlucz and SyMedia=@Symedia
 	                select @licznik=@licznik+1
@@ -450,12 +453,12 @@ namespace Infra.Narzedzia
             ArrayList FK2 = analBazy.UsunFKMiedzyTabelami("XSlSkPl", "KPOpisKlZal");
             list.Clear();
             list.Add(new DefPolTabeli(0, "KodSkl", "varchar", 8, 0, 0, "", false));
-            if (!analBazy.ZmienDefPol("XSlSkPl", list)) { return false; }
+            if (!analBazy.ZmienDefPol("XSlSkPl", list)) { analBazy.DodajFK("KPOpisKlZal", FK2); return false; }
             list.Clear();
             list.Add(new DefPolTabeli(0, "KodSkl", "varchar", 8, 0, 0, "", false));
-            if (!analBazy.ZmienDefPol("KPOpisKlZal", list)) { return false; }
+            if (!analBazy.ZmienDefPol("KPOpisKlZal", list)) { analBazy.DodajFK("KPOpisKlZal", FK2); return false; }
 
-            analBazy.DodajFK("KPOpisKlZal", FK2);
+            if (!analBazy.DodajFK("KPOpisKlZal", FK2)) { return false; }
 
             list.Clear();
             // KodSklPodstawy gets true in the last flag while KodSkladn gets false, so the two
