@@ -72,7 +72,10 @@ namespace Infra.Narzedzia
             camposZ.Add(new KluczeObce("FKWyborKontWyk_FKWyborKontDef_FK1", "FKWyborKontWyk", "OkresO", "cascade", "cascade"));
             camposZ.Add(new KluczeObce("FKWyborKontWyk_FKWyborKontDef_FK1", "FKWyborKontWyk", "Operator", "cascade", "cascade"));
             camposZ.Add(new KluczeObce("FKWyborKontWyk_FKWyborKontDef_FK1", "FKWyborKontWyk", "WyborKontSymbDef", "cascade", "cascade"));
-            this.analBazy.DodajFK("FKWyborKontDef", camposZ);
+            if (!this.analBazy.DodajFK("FKWyborKontDef", camposZ))
+            {
+                return false;
+            }
             // Both foreign keys along the chain Wzorce -> WzorceSzablony -> WartDomObrotyOkresy
             // are removed before any key in the chain changes. They are re-added below once the
             // new keys exist.
