@@ -651,6 +651,18 @@ alter table XSlHBProgram
                 kluczeObce.deleteRule = "NO ACTION";
                 kluczeObce.updateRule = "NO ACTION";
                 fkKOP.Add(kluczeObce);
+                kluczeObce.tabela = "XPanstwa";
+                kluczeObce.nazwaKlucza = "XPanstwa_XKOP_FK1";
+                kluczeObce.pole = "AdStKraj";
+                kluczeObce.deleteRule = "NO ACTION";
+                kluczeObce.updateRule = "NO ACTION";
+                fkKOP.Add(kluczeObce);
+                kluczeObce.nazwaKlucza = "XPanstwa_XKOP_FK2";
+                kluczeObce.pole = "AdTKraj";
+                fkKOP.Add(kluczeObce);
+                kluczeObce.nazwaKlucza = "XPanstwa_XKOP_FK3";
+                kluczeObce.pole = "AdKKraj";
+                fkKOP.Add(kluczeObce);
             }
             if (fkSlKth.Count != 0 && !analBazy.UsunFK("XSlKth", fkSlKth))
                 return false;
