@@ -265,13 +265,19 @@ namespace Infra.Narzedzia
       // foreign key to be recreated.
       defPol.Add(new DefPolTabeli(0, "SyKolumny", "varchar", 30, 0, 0, "", false, ""));
       if (!analBazy.ZmienDefPol("KPRaportyDefKolumny", defPol))
+      {
+        analBazy.DodajFK("KPRaportyKolumny", kluczPoleg);
         return false;
+      }
       defPol.Clear();
       defPol.Add(new DefPolTabeli(0, "SyKolumny", "varchar", 30, 0, 0, "", false, ""));
       if (!analBazy.ZmienDefPol("KPRaportyKolumny", defPol))
+      {
+        analBazy.DodajFK("KPRaportyKolumny", kluczPoleg);
         return false;
-      // If any step between removing and recreating the key fails, the method returns early and
-      // the foreign key stays dropped.
+      }
+      // If a widening step fails, the method tries to put the foreign key back before it
+      // returns early.
       if (!analBazy.DodajFK("KPRaportyKolumny", kluczPoleg))
         return false;
 
