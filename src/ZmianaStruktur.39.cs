@@ -664,16 +664,18 @@ namespace Infra.Narzedzia
 
             ";
 
-            // Errors from this batch are caught and ignored. The transaction is not closed on
-            // failure, no message is recorded, and the method still leaves single-user mode and
-            // returns true.
+            // The batch runs in one transaction. A failure rolls it back, records the message and
+            // stops the upgrade.
             try
             {   baza.OtworzTransakcje();
                 baza.PolBezW(sql);
                 baza.ZamknijTransakcje(true);
             }
-            catch (Exception )
-            {
+            catch (Exception e)
+            {   baza.ZamknijTransakcje(false);
+                ostatniKomunikat = e.ToString();
+                if (pokazujKomunikaty) MessageBox.Show(ostatniKomunikat);
+                return false;
             }
             // Single-user mode is released only on paths that reach this line. Every earlier
             // "return false" after DajSingleMode(true) leaves the database in single-user mode.
