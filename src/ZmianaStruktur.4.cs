@@ -124,7 +124,7 @@ create table KPNFZPrac (
 	NrExportu smallint not null,
 	KodNFZ smallint not null,
 	NrEwid int not null,
-	PESELNFZ char(10) not null,
+	PESELNFZ char(11) not null,
 	NIP varchar(20) not null,
 	TypDokNFZ char(1) not null,
 	DOK varchar(20) not null,
@@ -148,7 +148,7 @@ create table KPNFZPrac (
 	DataCzas datetime not null)  
 
 alter table KPNFZPrac
-	add constraint KPNFZPrac_PK primary key clustered (RokKal, McKal, NrExportu, KodNFZ)   
+	add constraint KPNFZPrac_PK primary key clustered (RokKal, McKal, NrExportu, KodNFZ, NrEwid)   
 
 alter table KPNFZPrac
 	add constraint KPNFZExp_KPNFZPrac_FK1 foreign key (
