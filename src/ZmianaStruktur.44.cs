@@ -52,8 +52,9 @@ namespace Infra.Narzedzia
             ArrayList lo = new ArrayList();
 
             // Each foreign key below runs in its own transaction. An exception from one of them,
-            // for example when the constraint already exists or current data violates it, is
-            // ignored. The remaining constraints are still tried and the step still returns true.
+            // for example when the constraint already exists or current data violates it, rolls
+            // that transaction back and is otherwise ignored. The remaining constraints are still
+            // tried and the step still returns true.
             string polecenie = @"
             
             alter table CRMZlecNag
@@ -66,7 +67,7 @@ namespace Infra.Narzedzia
             // A constraint that fails here is absent afterwards and no error reaches the caller.
             try { baza.OtworzTransakcje(); baza.PolBezW(polecenie);
                 baza.ZamknijTransakcje(true); }
-            catch { }
+            catch { baza.ZamknijTransakcje(false); }
 
             polecenie = @"
             
@@ -78,7 +79,7 @@ namespace Infra.Narzedzia
                     on update no action on delete no action
             ";
             try { baza.OtworzTransakcje(); baza.PolBezW(polecenie); baza.ZamknijTransakcje(true); }
-            catch { }
+            catch { baza.ZamknijTransakcje(false); }
 
             polecenie = @"
             
@@ -90,7 +91,7 @@ namespace Infra.Narzedzia
                     on update no action on delete no action
             ";
             try { baza.OtworzTransakcje(); baza.PolBezW(polecenie); baza.ZamknijTransakcje(true); }
-            catch { }
+            catch { baza.ZamknijTransakcje(false); }
 
             polecenie = @"
             
@@ -102,7 +103,7 @@ namespace Infra.Narzedzia
                     on update no action on delete no action
             ";
             try { baza.OtworzTransakcje(); baza.PolBezW(polecenie); baza.ZamknijTransakcje(true); }
-            catch { }
+            catch { baza.ZamknijTransakcje(false); }
 
             polecenie = @"
             
@@ -114,7 +115,7 @@ namespace Infra.Narzedzia
                     on update no action on delete no action
             ";
             try { baza.OtworzTransakcje(); baza.PolBezW(polecenie); baza.ZamknijTransakcje(true); }
-            catch { }
+            catch { baza.ZamknijTransakcje(false); }
 
             polecenie = @"
             
@@ -126,7 +127,7 @@ namespace Infra.Narzedzia
                     on update no action on delete no action
             ";
             try { baza.OtworzTransakcje(); baza.PolBezW(polecenie); baza.ZamknijTransakcje(true); }
-            catch { }
+            catch { baza.ZamknijTransakcje(false); }
 
             polecenie = @"
             
@@ -138,7 +139,7 @@ namespace Infra.Narzedzia
                     on update no action on delete no action
             ";
             try { baza.OtworzTransakcje(); baza.PolBezW(polecenie); baza.ZamknijTransakcje(true); }
-            catch { }
+            catch { baza.ZamknijTransakcje(false); }
 
             // Cascade on update and delete: changing or deleting NrZlec in CRMZlecNag carries over
             // to the rows in CRMZlecPoz. The same applies to CRMZamow_Zlec and CRMZalaczniki
@@ -153,7 +154,7 @@ namespace Infra.Narzedzia
                     on update cascade on delete cascade
             ";
             try { baza.OtworzTransakcje(); baza.PolBezW(polecenie); baza.ZamknijTransakcje(true); }
-            catch { }
+            catch { baza.ZamknijTransakcje(false); }
 
             polecenie = @"
             
@@ -165,7 +166,7 @@ namespace Infra.Narzedzia
                     on update cascade on delete cascade
             ";
             try { baza.OtworzTransakcje(); baza.PolBezW(polecenie); baza.ZamknijTransakcje(true); }
-            catch { }
+            catch { baza.ZamknijTransakcje(false); }
 
             polecenie = @"
             
@@ -177,7 +178,7 @@ namespace Infra.Narzedzia
                     on update cascade on delete cascade
             ";
             try { baza.OtworzTransakcje(); baza.PolBezW(polecenie); baza.ZamknijTransakcje(true); }
-            catch { }
+            catch { baza.ZamknijTransakcje(false); }
 
             if (!analBazy.DajSingleMode(false)) { return false; }
             return true;
@@ -288,7 +289,7 @@ namespace Infra.Narzedzia
 
             // Entries are removed at index 6 before index 5. Removing the higher index first keeps
             // index 5 pointing at the entry meant for removal.
-            if (fk.Count > 5)
+            if (fk.Count > 6)
             {
                 fk.RemoveAt(6);
                 fk.RemoveAt(5);
