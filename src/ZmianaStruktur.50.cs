@@ -335,14 +335,31 @@ WHERE	Dok.JakKth = 'L'
             klucz.pole = "ObowOd";
             pola.Add(klucz);
             pola.Add(klucze[2]);
+            // Existing symbol rows take the ObowOd of their value row, so both tables agree.
+            String sql = @"update S set S.ObowOd = W.ObowOd from XTabWskSymbole S
+                inner join XTabWskWart W on W.OkresO = S.OkresO and W.SyTabWsk = S.SyTabWsk and W.LpWartWsk = S.LpWartWsk";
+            try
+            {
+                baza.OtworzTransakcje();
+                baza.PolBezW(sql);
+                baza.ZamknijTransakcje(true);
+            }
+            catch (Exception er)
+            {
+                baza.ZamknijTransakcje(false);
+                ostatniKomunikat = "XTabWskSymbole ObowOd: " + er.ToString();
+                if (pokazujKomunikaty)
+                    System.Windows.Forms.MessageBox.Show(ostatniKomunikat);
+                return false;
+            }
             if (!analBazy.DodajFK("XTabWskSymbole", pola))
                 return false;
 
             pola.Clear();
-            // Both columns start NOT NULL with the default '' so they can hold key values. Version
-            // 3.32 later makes them nullable.
-            pola.Add(new DefPolTabeli(7, "GrupaEtykiet", "varchar", 30, 0, 0, "", false, "''"));
-            pola.Add(new DefPolTabeli(8, "KodFunkcjiEtykiet", "varchar", 30, 0, 0, "", false, "''"));
+            // Both columns start nullable so existing rows need no parent label function. Version
+            // 3.32 later declares them nullable as well.
+            pola.Add(new DefPolTabeli(7, "GrupaEtykiet", "varchar", 30, 0, 0, "", true));
+            pola.Add(new DefPolTabeli(8, "KodFunkcjiEtykiet", "varchar", 30, 0, 0, "", true));
             if (!analBazy.DodajPolaDoTabeli("XTabWskWyk", pola))
                 return false;
             pola.Clear();
