@@ -669,7 +669,7 @@ end
                 return false;
 
             defPolTableli.Clear();
-            defPolTableli.Add(new DefPolTabeli(0, "Schemat", "varchar", 15, 0, 0, "", false, "'"));
+            defPolTableli.Add(new DefPolTabeli(0, "Schemat", "varchar", 15, 0, 0, "", false, "''"));
             if (!analBazy.ZmienDefPol("HBWBKontrahentSchemat", defPolTableli))
                 return false;
 
