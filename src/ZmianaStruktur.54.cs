@@ -631,11 +631,11 @@ namespace Infra.Narzedzia
             // KPImportZLAUmowy is dropped first because its foreign key references KPImportZLA.
             // Both drops run outside any transaction and outside the try blocks, so an exception
             // here is not turned into a false result or a message by this method. If
-            // KPImportZLAUmowy is missing while KPImportZLA exists, the first drop raises an
-            // error.
+            // KPImportZLAUmowy is missing while KPImportZLA exists, its drop is skipped.
             if (analBazy.CzyJestTabela("KPImportZLA"))
             {
-                baza.PolBezW("drop table KPImportZLAUmowy");
+                if (analBazy.CzyJestTabela("KPImportZLAUmowy"))
+                    baza.PolBezW("drop table KPImportZLAUmowy");
                 baza.PolBezW("drop table KPImportZLA");
             }
 
