@@ -126,7 +126,7 @@ namespace Infra.Narzedzia
             // 23,5%". A value that will not convert makes the insert fail.
             fk = @"
 INSERT INTO FKWskVatOpod(OkresO, ProcentR, NzProcentR, Oper, DataCzas)
-SELECT OkresO, ProcentR, NzProcentR, 'Instalacja', GETDATE()
+SELECT OkresO, ProcentR, MAX(NzProcentR), 'Instalacja', GETDATE()
 FROM 
 (
 	SELECT DISTINCT FKDokPoz.OkresO, ProcentR, 'Procent ' + CONVERT(VARCHAR(10), ProcentR) + '%' NzProcentR
@@ -139,7 +139,8 @@ FROM
 	SELECT OkresO, CONVERT(REAL, REPLACE(TekstParam, ',', '.')), 'Procent ' + TekstParam + '%'
 	FROM	FKParGlob
 	WHERE SyParam = '20%VatOpN'
-) Tab";
+) Tab
+GROUP BY OkresO, ProcentR";
             try
             {
                 baza.OtworzTransakcje();
