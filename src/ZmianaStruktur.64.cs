@@ -478,19 +478,6 @@ namespace Infra.Narzedzia
             listaPK.Add("LpLokatora");
             analBazy.ZmienPKTabeli("CZLokatorzy", listaPK);
 
-            //Zmiana struktury tabeli CZLokatorzy (usunięcie pól)
-            listaDef.Clear();
-            // DataObowOd can be dropped only after it has left the primary key above.
-            listaDef.Add(new DefPolTabeli(0, "DataObowOd", "", 0, 0, 0, "", false));
-            listaDef.Add(new DefPolTabeli(0, "RodzajWpisu", "", 0, 0, 0, "", false));
-            listaDef.Add(new DefPolTabeli(0, "IloscOsob", "", 0, 0, 0, "", false));
-            listaDef.Add(new DefPolTabeli(0, "NormaZW", "", 0, 0, 0, "", false));
-            listaDef.Add(new DefPolTabeli(0, "NormaCW", "", 0, 0, 0, "", false));
-            listaDef.Add(new DefPolTabeli(0, "NormaCO", "", 0, 0, 0, "", false));
-
-            if (!analBazy.UsunPolaTabeli("CZLokatorzy", listaDef))
-                return false;
-
             
             //CZNaliczeniaMc-zmiana PK i usunięcie pola
             listaPK.Clear();
@@ -579,6 +566,9 @@ namespace Infra.Narzedzia
                         references CZLokatorzy
                             (KodBudynku, NrDomu, NRLokalu, LpLokatora)
                             on update cascade on delete cascade
+
+                    exec('insert into CZLokatorzyZmiany (KodBudynku, NrDomu, NrLokalu, LpLokatora, DataObowOd, RodzajWpisu, IloscOsob, NormaZW, NormaCW, NormaCO, Oper, DataCzas)
+                        select KodBudynku, NrDomu, NrLokalu, LpLokatora, DataObowOd, RodzajWpisu, IloscOsob, NormaZW, NormaCW, NormaCO, Oper, DataCzas from CZLokatorzy')
                 end
             ";
 
@@ -596,6 +586,19 @@ namespace Infra.Narzedzia
                     MessageBox.Show(ostatniKomunikat);
                 return false;
             }
+
+            //Zmiana struktury tabeli CZLokatorzy (usunięcie pól)
+            listaDef.Clear();
+            // DataObowOd can be dropped only after it has left the primary key above.
+            listaDef.Add(new DefPolTabeli(0, "DataObowOd", "", 0, 0, 0, "", false));
+            listaDef.Add(new DefPolTabeli(0, "RodzajWpisu", "", 0, 0, 0, "", false));
+            listaDef.Add(new DefPolTabeli(0, "IloscOsob", "", 0, 0, 0, "", false));
+            listaDef.Add(new DefPolTabeli(0, "NormaZW", "", 0, 0, 0, "", false));
+            listaDef.Add(new DefPolTabeli(0, "NormaCW", "", 0, 0, 0, "", false));
+            listaDef.Add(new DefPolTabeli(0, "NormaCO", "", 0, 0, 0, "", false));
+
+            if (!analBazy.UsunPolaTabeli("CZLokatorzy", listaDef))
+                return false;
 
 
             splash.Hide(); 
