@@ -141,7 +141,7 @@ namespace Infra.Narzedzia
                     if (lok.Rows.Count > 0)
                     {
                         normaZW = decimal.Parse(lok.Rows[0]["NormaZW"].ToString());
-                        normaZW2 = decimal.Parse(lok.Rows[0]["NormaZW"].ToString());
+                        normaZW2 = decimal.Parse(lok.Rows[0]["NormaCW"].ToString());
                         normaCO = decimal.Parse(lok.Rows[0]["NormaCO"].ToString());
                         ilosc = int.Parse(lok.Rows[0]["IloscOsob"].ToString());
                     }
@@ -303,8 +303,8 @@ namespace Infra.Narzedzia
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     string kodprzychodu = dt.Rows[i]["KodPrzych"].ToString();
-                    // A NULL NrPolaPrzych gives an empty string here and int.Parse throws.
-                    int nrpolaprzych = int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
+                    // A NULL NrPolaPrzych is read as -1 here and written back as NULL.
+                    int nrpolaprzych = dt.Rows[i]["NrPolaPrzych"] == DBNull.Value ? -1 : int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
 
                     baza.PolBezW(@"insert into KPTPrzychPIT(Rok, KodPrzych, SymbPit, NumerWzoru, NrPolaPrzych, Oper, DataCzas) 
                                                     values (2020, @0, 'PIT-11', 26, @1," +
@@ -334,7 +334,7 @@ namespace Infra.Narzedzia
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     string kodprzychodu = dt.Rows[i]["KodPrzych"].ToString();
-                    int nrpolaprzych = int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
+                    int nrpolaprzych = dt.Rows[i]["NrPolaPrzych"] == DBNull.Value ? -1 : int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
 
                     baza.PolBezW(@"insert into KPTPrzychPIT(Rok, KodPrzych, SymbPit, NumerWzoru, NrPolaPrzych, Oper, DataCzas) 
                                                     values (2020, @0, 'PIT-4R', 10, @1," +
@@ -363,7 +363,7 @@ namespace Infra.Narzedzia
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     string kodprzychodu = dt.Rows[i]["KodPrzych"].ToString();
-                    int nrpolaprzych = int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
+                    int nrpolaprzych = dt.Rows[i]["NrPolaPrzych"] == DBNull.Value ? -1 : int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
 
                     baza.PolBezW(@"insert into KPTPrzychPIT(Rok, KodPrzych, SymbPit, NumerWzoru, NrPolaPrzych, Oper, DataCzas) 
                                                     values (2020, @0, 'PIT-8AR', 9, @1," +
@@ -652,7 +652,7 @@ namespace Infra.Narzedzia
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     string kodprzychodu = dt.Rows[i]["KodPrzych"].ToString();
-                    int nrpolaprzych = int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
+                    int nrpolaprzych = dt.Rows[i]["NrPolaPrzych"] == DBNull.Value ? -1 : int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
 
                     baza.PolBezW(@"insert into KPTPrzychPIT(Rok, KodPrzych, SymbPit, NumerWzoru, NrPolaPrzych, Oper, DataCzas) 
                                                     values (2020, @0, 'PIT-4R', 11, @1," +
@@ -681,7 +681,7 @@ namespace Infra.Narzedzia
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     string kodprzychodu = dt.Rows[i]["KodPrzych"].ToString();
-                    int nrpolaprzych = int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
+                    int nrpolaprzych = dt.Rows[i]["NrPolaPrzych"] == DBNull.Value ? -1 : int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
 
                     baza.PolBezW(@"insert into KPTPrzychPIT(Rok, KodPrzych, SymbPit, NumerWzoru, NrPolaPrzych, Oper, DataCzas) 
                                                     values (2020, @0, 'PIT-8AR', 10, @1," +
