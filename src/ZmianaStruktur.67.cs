@@ -175,14 +175,14 @@ namespace Infra.Narzedzia
             Lista.Clear();      
     
 
-            // Drops the table unconditionally so the create below runs with the new StatusStartowy
-            // column and three-part key; any existing operator status rows are lost, and the drop
+            // Drops the table when it exists without the StatusStartowy column, so the create below
+            // runs with the new column and three-part key; operator status rows in the old table are lost, and the drop
             // runs outside the transaction used for the create.
-            baza.PolBezW("drop table CRMStatusyOperatora");
+            baza.PolBezW("if exists (select * from dbo.sysobjects where id = object_id('CRMStatusyOperatora') and OBJECTPROPERTY(id, 'IsUserTable') = 1) and COL_LENGTH('CRMStatusyOperatora', 'StatusStartowy') is null drop table CRMStatusyOperatora");
 
 
-            // The existence check only matters if the drop above failed silently; otherwise the
-            // table is always recreated here.
+            // The existence check skips the create when the table already has the new structure;
+            // otherwise the table is recreated here.
             string zapytanie = @"
             if not exists
                 (select * from dbo.sysobjects where id = object_id('CRMStatusyOperatora')
