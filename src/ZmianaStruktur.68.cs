@@ -592,7 +592,7 @@ namespace Infra.Narzedzia
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     kodPrzych = dt.Rows[i]["KodPrzych"].ToString();
-                    nrPolaPrzych = int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
+                    nrPolaPrzych = dt.Rows[i]["NrPolaPrzych"] == DBNull.Value ? -1 : int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
 
                     // The else-if chain applies at most one shift per row, so shifts never chain:
                     // a 2020 field 75 becomes 81 and stays 81, even though 81 on its own becomes
@@ -640,7 +640,7 @@ namespace Infra.Narzedzia
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     kodPrzych = dt.Rows[i]["KodPrzych"].ToString();
-                    nrPolaPrzych = int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
+                    nrPolaPrzych = dt.Rows[i]["NrPolaPrzych"] == DBNull.Value ? -1 : int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
 
                     this.baza.PolBezW(@"insert into KPTPrzychPIT(Rok, KodPrzych, SymbPit, NumerWzoru, NrPolaPrzych, Oper, DataCzas) 
                                                     values (2021, @0, 'PIT-4R', 12, @1, 'INSTALACJA', GetDate())",
@@ -671,7 +671,7 @@ namespace Infra.Narzedzia
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     kodPrzych = dt.Rows[i]["KodPrzych"].ToString();
-                    nrPolaPrzych = int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
+                    nrPolaPrzych = dt.Rows[i]["NrPolaPrzych"] == DBNull.Value ? -1 : int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
 
                     this.baza.PolBezW(@"insert into KPTPrzychPIT(Rok, KodPrzych, SymbPit, NumerWzoru, NrPolaPrzych, Oper, DataCzas) 
                                                     values (2021, @0, 'PIT-8AR', 11, @1, 'INSTALACJA', GetDate())",
