@@ -908,9 +908,8 @@ namespace Infra.Narzedzia
                 if (data.Rows.Count == 0)
                     {
                     // AUOR gets the same keys as every component whose TypSkPl is 'N'. If a key
-                    // appears under several of those components, it is inserted once for each of
-                    // them.
-                    data = baza.PolDajDT_DA("select * from KPOpisKlZal where exists (select * from XSlSkPl where TypSkPl='N' and XSlSkPl.KodSkl=KPOpisKlZal.KodSkl)");
+                    // appears under several of those components, it is inserted only once.
+                    data = baza.PolDajDT_DA("select distinct KodKlucza from KPOpisKlZal where exists (select * from XSlSkPl where TypSkPl='N' and XSlSkPl.KodSkl=KPOpisKlZal.KodSkl)");
                     foreach (DataRow row in data.Rows)
                         baza.PolBezW("insert into KPOpisKlZal values('" + row["KodKlucza"].ToString().Replace("'", "''") + "','AUOR','Instalacja',getdate())");
                     }
