@@ -593,7 +593,7 @@ namespace Infra.Narzedzia
             DowodNr15Na50("FKDowNag - DowKorDowodNr", tabele, kluczeObce, nazwyTabel, kluczeObceZTab, nazwyTabDziecka);
             DowodNr15Na50("FKDowNag - DowodNr", tabele, kluczeObce, nazwyTabel, kluczeObceZTab, nazwyTabDziecka);
             DowodNr15Na50("FKDowObEw - DowodNr", tabele, kluczeObce, nazwyTabel, kluczeObceZTab, nazwyTabDziecka);
-            DowodNr15Na50("FKRdekrety - DowodNr", tabele, kluczeObce, nazwyTabel, kluczeObceZTab, nazwyTabDziecka);
+            DowodNr15Na50("FKRDekrety - DowodNr", tabele, kluczeObce, nazwyTabel, kluczeObceZTab, nazwyTabDziecka);
             DowodNr15Na50("FKRDekretyRozliczenia - DowodNr", tabele, kluczeObce, nazwyTabel, kluczeObceZTab, nazwyTabDziecka);
             DowodNr15Na50("FKRDekretyRozliczenia - DowodNrRozl", tabele, kluczeObce, nazwyTabel, kluczeObceZTab, nazwyTabDziecka);
             DowodNr15Na50("FKRDekretyRozliczeniaTemp - DowodNr", tabele, kluczeObce, nazwyTabel, kluczeObceZTab, nazwyTabDziecka);
