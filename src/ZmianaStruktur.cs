@@ -426,6 +426,7 @@ else
             // Wykona logiczne bloki kodu (SQLowe) wewnetrzne i wszystkie sie powioda totez drugi tez sie uda
             sSQL = @"
 declare @e1 int, @e2 int, @e3 int, @e4 int
+select @e4=0
 begin tran
 create table dbo.XWersjaDb (
 	Numer1 smallint not null,
