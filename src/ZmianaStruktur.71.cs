@@ -213,9 +213,9 @@ namespace Infra.Narzedzia
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     string kodPrzych = dt.Rows[i]["KodPrzych"].ToString();
-                    // int.Parse throws on an empty or non-numeric value. Such an exception is not
-                    // caught here and leaves the method before single mode is switched off.
-                    int nrPola = int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
+                    // A NULL field number, which this copy writes for negative numbers, is read
+                    // as -1 and written back as NULL.
+                    int nrPola = dt.Rows[i]["NrPolaPrzych"] == DBNull.Value ? -1 : int.Parse(dt.Rows[i]["NrPolaPrzych"].ToString());
                     // A negative field number is written as NULL, otherwise the number is written
                     // as a smallint. For example, NrPolaPrzych = -1 becomes NULL, and 7 stays 7.
                     // The last argument is the parameter size: 1 for the NULL case and 2 for a
