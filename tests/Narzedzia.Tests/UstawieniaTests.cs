@@ -38,6 +38,16 @@ namespace Narzedzia.Tests
         }
 
         [Fact]
+        public void KluczWSettings_WartoscZRownasiem_ZostajeCalaPoZapisieInnegoKlucza()
+        {
+            string program = "Test" + Guid.NewGuid().ToString("N");
+            ObslugaSettingsFile.ZapiszKlucz("INFRA", program, "Polaczenie", "Data Source=serwer;Initial Catalog=Infra");
+            ObslugaSettingsFile.ZapiszKlucz("INFRA", program, "Serwer", "drugi");
+
+            Assert.Equal("Data Source=serwer;Initial Catalog=Infra", ObslugaSettingsFile.OdczytajKlucz("INFRA", program, "Polaczenie"));
+        }
+
+        [Fact]
         public void WartoscWRejestrze_GalazTworzonaPrzyOdczycie_ZapisOdczytIUsuwanieWgWzorca()
         {
             string program = "Test" + Guid.NewGuid().ToString("N");
