@@ -27,11 +27,11 @@ namespace Narzedzia.Tests
             s.Dispose();
         }
 
-        /// <summary>Baza w wersji 6.nr2, z rejestrem procedur PROC na numerze nrProc.</summary>
-        private void BazaWWersji(int nr2, int nrProc)
+        /// <summary>Baza w wersji nr1.nr2, z rejestrem procedur PROC na numerze nrProc.</summary>
+        private void BazaWWersji(int nr2, int nrProc, int nr1 = 6)
         {
             s.XWersjaDbZModulDll();
-            string wersja = " | 6 | " + nr2 + " |  | 2024-01-01", proc = "PROC | " + nrProc + " | 0 |  | 2024-01-01";
+            string wersja = " | " + nr1 + " | " + nr2 + " |  | 2024-01-01", proc = "PROC | " + nrProc + " | 0 |  | 2024-01-01";
             s.Serwer.DodajOdpowiedz("where ModulDll=''", KolumnyWersji, wersja);
             s.Serwer.DodajOdpowiedz("where ModulDll='PROC'", KolumnyWersji, proc);
             s.Serwer.DodajOdpowiedz("SELECT * FROM XWersjaDB", KolumnyWersji, wersja, proc);
@@ -89,6 +89,38 @@ namespace Narzedzia.Tests
 
             Assert.Equal(new[] { 6, 6 }, wersja);
             Assert.All(s.Zapisy, z => Assert.StartsWith("select", z.Tekst.Trim(), StringComparison.OrdinalIgnoreCase));
+        }
+
+        [Fact]
+        public void Krok3_45_PusteSchematyWypelniaPustymNapisem()
+        {
+            BazaWWersji(44, 0, 3);
+            DajWersjeBazy();
+
+            Assert.Contains("update HBWBKontrahentSchemat set Schemat = '' where Schemat is null", s.Z("HBWBKontrahentSchemat set Schemat").Single().Tekst);
+        }
+
+        [Fact]
+        public void Krok3_68_PonownieGdyTabeliUmowJuzNie_UsuwaTylkoNaglowki()
+        {
+            BazaWWersji(67, 0, 3);
+            s.Serwer.DodajOdpowiedz("TABLE_NAME='KPImportZLA' ", "TABLE_NAME varchar", "KPImportZLA");
+            s.Serwer.DodajBlad("drop table KPImportZLAUmowy", "Cannot drop the table 'KPImportZLAUmowy', because it does not exist");
+            DajWersjeBazy();
+
+            Assert.Single(s.Z("drop table KPImportZLA"));
+            Assert.NotEmpty(s.Z("update XWersjaDb set Numer1=3, Numer2=68"));
+        }
+
+        [Fact]
+        public void Krok4_92_NumerPolaNULL_KopiowanyJakoNULL()
+        {
+            BazaWWersji(91, 0, 4);
+            s.Serwer.DodajOdpowiedz("rok=2019 and SymbPit='PIT-11' and NumerWzoru=25", "KodPrzych varchar, NrPolaPrzych smallint", "P1 | NULL");
+            DajWersjeBazy();
+
+            Assert.Equal(new object[] { "P1", null }, s.Z("values (2020, @0, 'PIT-11', 26, @1,").Single().Wartosci());
+            Assert.NotEmpty(s.Z("update XWersjaDb set Numer1=4, Numer2=92"));
         }
 
         [Fact]
