@@ -12,7 +12,7 @@ public partial class ZmianaStruktur
 /// </summary>
 bool Wersja3_80()
 {
-splash.Napis="Zmieniam struktury do wersji 3.80";if(pokazujKomunikaty && pokazujKomunikaty)splash.Show();
+splash.Napis="Zmieniam struktury do wersji 3.80";if(pokazujKomunikaty)splash.Show();
 // If DajSingleMode(true) reports failure, the method stops here, before any table has been
 // touched.
 if(!analBazy.DajSingleMode(true))return false;

@@ -9,9 +9,8 @@ namespace Infra.Narzedzia
         private bool Wersja3_24()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.24";
-            // The condition repeats the same flag, so the splash appears only when
-            // pokazujKomunikaty is true.
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            // The splash appears only when pokazujKomunikaty is true.
+            if (pokazujKomunikaty) splash.Show();
 
             // Each version step runs in single mode and leaves it at the end. An early return
             // false skips DajSingleMode(false).
@@ -114,7 +113,7 @@ WHERE	Dok.JakKth = 'L'
         private bool Wersja3_25()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.25";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -131,7 +130,7 @@ WHERE	Dok.JakKth = 'L'
         private bool Wersja3_26()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.26";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -148,7 +147,7 @@ WHERE	Dok.JakKth = 'L'
         private bool Wersja3_27()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.27";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -173,7 +172,7 @@ WHERE	Dok.JakKth = 'L'
         private bool Wersja3_28()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.28";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -235,7 +234,7 @@ WHERE	Dok.JakKth = 'L'
         private bool Wersja3_29()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.29";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -280,7 +279,7 @@ WHERE	Dok.JakKth = 'L'
         private bool Wersja3_30()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.30";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -383,7 +382,7 @@ WHERE	Dok.JakKth = 'L'
         private bool Wersja3_31()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.31";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -469,7 +468,7 @@ WHERE	Dok.JakKth = 'L'
         private bool Wersja3_32()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.32";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -577,7 +576,7 @@ WHERE	Dok.JakKth = 'L'
         private bool Wersja3_33()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.33";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -648,7 +647,7 @@ WHERE	Dok.JakKth = 'L'
         private bool Wersja3_34()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.34";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -696,7 +695,7 @@ WHERE	Dok.JakKth = 'L'
         private bool Wersja3_35()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.35";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -721,7 +720,7 @@ WHERE	Dok.JakKth = 'L'
         private bool Wersja3_36()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.36";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -823,7 +822,7 @@ WHERE	Dok.JakKth = 'L'
         private bool Wersja3_37()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.37";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;

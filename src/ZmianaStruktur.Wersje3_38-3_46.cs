@@ -13,7 +13,7 @@ namespace Infra.Narzedzia
         bool Wersja3_38()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.38";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             // Every structural change below runs with the database in single-user mode. If
             // switching fails, nothing is changed and the step reports failure.
@@ -250,7 +250,7 @@ end
         bool Wersja3_39()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.39";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -275,7 +275,7 @@ end
         bool Wersja3_40()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.40";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -336,7 +336,7 @@ end
         bool Wersja3_41()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.41";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -362,7 +362,7 @@ end
         bool Wersja3_42()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.42";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -427,7 +427,7 @@ end
         bool Wersja3_43()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.43";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -452,7 +452,7 @@ end
         bool Wersja3_44()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.44";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -620,7 +620,7 @@ end
         bool Wersja3_45()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.45";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -745,7 +745,7 @@ end
         bool Wersja3_46()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.46";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             if (!analBazy.DajSingleMode(true))
                 return false;

@@ -19,7 +19,7 @@ namespace Infra.Narzedzia
         bool Wersja3_55()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.55";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -139,7 +139,7 @@ namespace Infra.Narzedzia
         bool Wersja3_56()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.56";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -393,7 +393,7 @@ namespace Infra.Narzedzia
         bool Wersja3_57()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.57";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -485,7 +485,7 @@ namespace Infra.Narzedzia
         bool Wersja3_58()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.58";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -611,7 +611,7 @@ namespace Infra.Narzedzia
         bool Wersja3_59()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.59";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -728,7 +728,7 @@ namespace Infra.Narzedzia
         bool Wersja3_60()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.60";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -794,7 +794,7 @@ namespace Infra.Narzedzia
         bool Wersja3_61()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.61";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -836,7 +836,7 @@ namespace Infra.Narzedzia
         bool Wersja3_62()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.62";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }

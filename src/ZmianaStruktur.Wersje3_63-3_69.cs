@@ -19,7 +19,7 @@ namespace Infra.Narzedzia
             // The splash text names the target version so a failure can be traced back to the step
             // that was running.
             splash.Napis = "Zmieniam struktury do wersji 3.63";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
             // Structural changes run while the database is in single mode. If that cannot be
             // obtained, nothing is altered and the step reports failure.
             if (!analBazy.DajSingleMode(true))
@@ -189,7 +189,7 @@ namespace Infra.Narzedzia
         private bool Wersja3_64()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.64";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
 
@@ -219,7 +219,7 @@ namespace Infra.Narzedzia
         private bool Wersja3_65()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.65";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
 
@@ -400,7 +400,7 @@ namespace Infra.Narzedzia
         private bool Wersja3_66()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.66";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
 
@@ -453,7 +453,7 @@ namespace Infra.Narzedzia
         private bool Wersja3_67()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.67";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
 
@@ -620,7 +620,7 @@ namespace Infra.Narzedzia
         private bool Wersja3_68()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.68";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
 
@@ -826,7 +826,7 @@ namespace Infra.Narzedzia
         private bool Wersja3_69()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.69";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
 

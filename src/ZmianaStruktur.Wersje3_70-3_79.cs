@@ -19,9 +19,8 @@ namespace Infra.Narzedzia {
     /// </summary>
     private bool Wersja3_70() {
       splash.Napis = "Zmieniam struktury do wersji 3.70";
-      // The condition repeats the same flag, so the splash is shown only when pokazujKomunikaty is
-      // true.
-      if (pokazujKomunikaty && pokazujKomunikaty)
+      // The splash is shown only when pokazujKomunikaty is true.
+      if (pokazujKomunikaty)
         splash.Show();
       // Every version step switches the database to single-user mode before changing structures
       // and back to multi-user mode at its end. An early return leaves single-user mode switched
@@ -79,7 +78,7 @@ namespace Infra.Narzedzia {
     /// </summary>
     private bool Wersja3_71() {
       splash.Napis = "Zmieniam struktury do wersji 3.71";
-      if (pokazujKomunikaty && pokazujKomunikaty)
+      if (pokazujKomunikaty)
         splash.Show();
       if (!analBazy.DajSingleMode(true))
         return false;
@@ -140,7 +139,7 @@ namespace Infra.Narzedzia {
     // dodanie pol dat postami i vatem naleznym
     private bool Wersja3_72() {
       splash.Napis = "Zmieniam struktury do wersji 3.72";
-      if (pokazujKomunikaty && pokazujKomunikaty)
+      if (pokazujKomunikaty)
         splash.Show();
       if (!analBazy.DajSingleMode(true))
         return false;
@@ -191,7 +190,7 @@ namespace Infra.Narzedzia {
     /// </summary>
     private bool Wersja3_73() {
       splash.Napis = "Zmieniam struktury do wersji 3.73";
-      if (pokazujKomunikaty && pokazujKomunikaty)
+      if (pokazujKomunikaty)
         splash.Show();
       if (!analBazy.DajSingleMode(true))
         return false;
@@ -208,7 +207,7 @@ namespace Infra.Narzedzia {
 
     private bool Wersja3_74() {
       splash.Napis = "Zmieniam struktury do wersji 3.74";
-      if (pokazujKomunikaty && pokazujKomunikaty)
+      if (pokazujKomunikaty)
         splash.Show();
       if (!analBazy.DajSingleMode(true))
         return false;
@@ -244,7 +243,7 @@ namespace Infra.Narzedzia {
     // tabela xpliki - umozliwi przechowywanie plikow (np. xsd dla wydrukow)
     private bool Wersja3_75() {
       splash.Napis = "Zmieniam struktury do wersji 3.75";
-      if (pokazujKomunikaty && pokazujKomunikaty)
+      if (pokazujKomunikaty)
         splash.Show();
       if (!analBazy.DajSingleMode(true))
         return false;
@@ -304,7 +303,7 @@ namespace Infra.Narzedzia {
     /// </summary>
     private bool Wersja3_76() {
       splash.Napis = "Zmieniam struktury do wersji 3.76";
-      if (pokazujKomunikaty && pokazujKomunikaty)
+      if (pokazujKomunikaty)
         splash.Show();
       if (!analBazy.DajSingleMode(true))
         return false;
@@ -321,7 +320,7 @@ namespace Infra.Narzedzia {
 
     private bool Wersja3_77() {
       splash.Napis = "Zmieniam struktury do wersji 3.77";
-      if (pokazujKomunikaty && pokazujKomunikaty)
+      if (pokazujKomunikaty)
         splash.Show();
       if (!analBazy.DajSingleMode(true))
         return false;
@@ -378,7 +377,7 @@ namespace Infra.Narzedzia {
     // MDT - momentalne odsetki
     private bool Wersja3_78() {
       splash.Napis = "Zmieniam struktury do wersji 3.78";
-      if (pokazujKomunikaty && pokazujKomunikaty)
+      if (pokazujKomunikaty)
         splash.Show();
       if (!analBazy.DajSingleMode(true))
         return false;
@@ -517,7 +516,7 @@ namespace Infra.Narzedzia {
 
     private bool Wersja3_79() {
       splash.Napis = "Zmieniam struktury do wersji 3.79";
-      if (pokazujKomunikaty && pokazujKomunikaty)
+      if (pokazujKomunikaty)
         splash.Show();
       if (!analBazy.DajSingleMode(true))
         return false;

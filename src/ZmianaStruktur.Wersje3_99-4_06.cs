@@ -16,7 +16,7 @@ namespace Infra.Narzedzia
         bool Wersja3_99()
         {
             splash.Napis = "Zmieniam struktury do wersji 3.99";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             // Single mode is requested with true before any change and released with false at the
@@ -207,7 +207,7 @@ namespace Infra.Narzedzia
         bool Wersja4_01()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.01";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))
@@ -228,7 +228,7 @@ namespace Infra.Narzedzia
         bool Wersja4_02()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.02";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))
@@ -249,7 +249,7 @@ namespace Infra.Narzedzia
         bool Wersja4_03()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.03";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))
@@ -277,7 +277,7 @@ namespace Infra.Narzedzia
         bool Wersja4_04()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.04";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))
@@ -749,7 +749,7 @@ namespace Infra.Narzedzia
         bool Wersja4_05()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.05";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))
@@ -814,7 +814,7 @@ namespace Infra.Narzedzia
         /// </summary>
         bool Wersja4_06() {
             splash.Napis = "Zmieniam struktury do wersji 4.06";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))

@@ -12,9 +12,8 @@ namespace Infra.Narzedzia
         private bool Wersja4_07()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.07";
-            // The window is shown only when both the instance setting and the static
-            // ZmianaStruktur setting are true.
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            // The window is shown only when pokazujKomunikaty is true.
+            if (pokazujKomunikaty)
                 splash.Show();
             // Single mode is switched on for the whole step; every later early return skips the
             // DajSingleMode(false) call at the end, so on failure the database stays in single
@@ -129,7 +128,7 @@ namespace Infra.Narzedzia
         private bool Wersja4_08()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.08";
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -149,7 +148,7 @@ namespace Infra.Narzedzia
         private bool Wersja4_09()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.09";
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -171,7 +170,7 @@ namespace Infra.Narzedzia
         private bool Wersja4_10()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.10";
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -240,7 +239,7 @@ namespace Infra.Narzedzia
         private bool Wersja4_11()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.11";
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;

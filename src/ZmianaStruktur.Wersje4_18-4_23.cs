@@ -14,7 +14,7 @@ namespace Infra.Narzedzia
         bool Wersja4_18()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.18";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -101,7 +101,7 @@ namespace Infra.Narzedzia
         bool Wersja4_19()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.19";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -127,7 +127,7 @@ namespace Infra.Narzedzia
         bool Wersja4_20()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.20";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -146,7 +146,7 @@ namespace Infra.Narzedzia
         bool Wersja4_21()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.21";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -184,7 +184,7 @@ namespace Infra.Narzedzia
         bool Wersja4_22()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.22";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -233,7 +233,7 @@ namespace Infra.Narzedzia
         bool Wersja4_23()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.23";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }

@@ -12,7 +12,7 @@ namespace Infra.Narzedzia
         bool Wersja4_24()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.24";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             // wywołanie flagi single mode dla modyfikowanej bazy
             if (!analBazy.DajSingleMode(true))
@@ -336,7 +336,7 @@ namespace Infra.Narzedzia
         bool Wersja4_25()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.25";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             // wywołanie flagi single mode dla modyfikowanej bazy
             if (!analBazy.DajSingleMode(true))
@@ -602,7 +602,7 @@ namespace Infra.Narzedzia
         bool Wersja4_26()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.26";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             // wywołanie flagi single mode dla modyfikowanej bazy
             if (!analBazy.DajSingleMode(true))
@@ -710,7 +710,7 @@ namespace Infra.Narzedzia
         bool Wersja4_27()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.27";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             // wywołanie flagi single mode dla modyfikowanej bazy
             if (!analBazy.DajSingleMode(true))

@@ -20,7 +20,7 @@ namespace Infra.Narzedzia
         private bool Wersja4_61()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.61";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             // All changes for this version run in single-user mode. If that cannot be set, nothing
@@ -172,7 +172,7 @@ GROUP BY OkresO, ProcentR";
         private bool Wersja4_62()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.62";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))
@@ -309,7 +309,7 @@ GROUP BY OkresO, ProcentR";
         private bool Wersja4_63()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.63";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))
@@ -428,7 +428,7 @@ GROUP BY OkresO, ProcentR";
         private bool Wersja4_64()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.64";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))
@@ -463,7 +463,7 @@ GROUP BY OkresO, ProcentR";
         private bool Wersja4_65()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.65";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))
@@ -631,7 +631,7 @@ GROUP BY OkresO, ProcentR";
         private bool Wersja4_66()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.66";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))
@@ -653,7 +653,7 @@ GROUP BY OkresO, ProcentR";
         private bool Wersja4_67()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.67";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))
@@ -690,7 +690,7 @@ GROUP BY OkresO, ProcentR";
         private bool Wersja4_68()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.68";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))
@@ -718,7 +718,7 @@ GROUP BY OkresO, ProcentR";
         private bool Wersja4_69()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.69";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))
@@ -847,7 +847,7 @@ GROUP BY OkresO, ProcentR";
         private bool Wersja4_70()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.70";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))

@@ -18,7 +18,7 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 4.71";
 
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show(); 
 
             if (!analBazy.DajSingleMode(true))
@@ -79,7 +79,7 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 4.72";
 
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show(); 
 
             if (!analBazy.DajSingleMode(true))
@@ -158,7 +158,7 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 4.73";
 
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show(); 
 
             if (!analBazy.DajSingleMode(true))
@@ -235,7 +235,7 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 4.74";
 
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show(); 
 
             if (!analBazy.DajSingleMode(true))
@@ -259,7 +259,7 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 4.75";
 
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show(); 
 
             if (!analBazy.DajSingleMode(true))
@@ -364,7 +364,7 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 4.76";
 
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show(); 
 
             if (!analBazy.DajSingleMode(true))
@@ -451,7 +451,7 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 4.77";
 
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show(); 
 
             if (!analBazy.DajSingleMode(true))
@@ -616,7 +616,7 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 4.78";
 
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show(); 
 
             if (!analBazy.DajSingleMode(true))
@@ -799,7 +799,7 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 4.79";
 
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show(); 
 
             if (!analBazy.DajSingleMode(true))
@@ -822,7 +822,7 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 4.80";
 
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))
@@ -877,7 +877,7 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 4.81";
 
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             if (!analBazy.DajSingleMode(true))

@@ -21,7 +21,7 @@ namespace Infra.Narzedzia
         private bool Wersja4_82()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.82";
-            if(pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if(pokazujKomunikaty)
                 splash.Show();
 
             // Each step switches the database to single-user mode before changing structure and
@@ -389,7 +389,7 @@ namespace Infra.Narzedzia
         private bool Wersja4_85()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.85";
-            if(pokazujKomunikaty && pokazujKomunikaty)
+            if(pokazujKomunikaty)
                 splash.Show();
 
             if(!analBazy.DajSingleMode(true))
@@ -470,7 +470,7 @@ namespace Infra.Narzedzia
         private bool Wersja4_86()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.86";
-            if(pokazujKomunikaty && pokazujKomunikaty)
+            if(pokazujKomunikaty)
                 splash.Show();
 
             if(!analBazy.DajSingleMode(true))
@@ -497,7 +497,7 @@ namespace Infra.Narzedzia
         private bool Wersja4_87()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.87";
-            if(pokazujKomunikaty && pokazujKomunikaty)
+            if(pokazujKomunikaty)
                 splash.Show();
 
             if(!analBazy.DajSingleMode(true))
@@ -573,7 +573,7 @@ namespace Infra.Narzedzia
         private bool Wersja4_88()
         {
             splash.Napis = "Zmieniam struktury do wersji 4.88";
-            if(pokazujKomunikaty && pokazujKomunikaty)
+            if(pokazujKomunikaty)
                 splash.Show();
 
             if(!analBazy.DajSingleMode(true))

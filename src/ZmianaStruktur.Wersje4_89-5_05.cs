@@ -80,7 +80,7 @@ namespace Infra.Narzedzia
 
             splash.Napis = "Zmieniam struktury do wersji 4.89";
 
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -196,7 +196,7 @@ namespace Infra.Narzedzia
 
             splash.Napis = "Zmieniam struktury do wersji 4.90";
 
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -226,7 +226,7 @@ namespace Infra.Narzedzia
 
             splash.Napis = "Zmieniam struktury do wersji 4.91";
 
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -258,7 +258,7 @@ namespace Infra.Narzedzia
 
             splash.Napis = "Zmieniam struktury do wersji 4.92";
 
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -387,7 +387,7 @@ namespace Infra.Narzedzia
 
             splash.Napis = "Zmieniam struktury do wersji 4.93";
 
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -436,7 +436,7 @@ namespace Infra.Narzedzia
 
             splash.Napis = "Zmieniam struktury do wersji 4.94";
 
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -511,7 +511,7 @@ namespace Infra.Narzedzia
 
             splash.Napis = "Zmieniam struktury do wersji 4.95";
 
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -570,7 +570,7 @@ namespace Infra.Narzedzia
 
             splash.Napis = "Zmieniam struktury do wersji 4.96";
 
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -619,7 +619,7 @@ namespace Infra.Narzedzia
 
             splash.Napis = "Zmieniam struktury do wersji 4.97";
 
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -707,7 +707,7 @@ namespace Infra.Narzedzia
 
             splash.Napis = "Zmieniam struktury do wersji 4.98";
 
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -775,7 +775,7 @@ WHERE WO.NzMiejsceWypl = ''");
 
             splash.Napis = "Zmieniam struktury do wersji 4.99";
 
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -803,7 +803,7 @@ WHERE WO.NzMiejsceWypl = ''");
 
             splash.Napis = "Zmieniam struktury do wersji 5.01";
 
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -828,7 +828,7 @@ WHERE WO.NzMiejsceWypl = ''");
 
             splash.Napis = "Zmieniam struktury do wersji 5.02";
 
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -873,7 +873,7 @@ WHERE WO.NzMiejsceWypl = ''");
 
             splash.Napis = "Zmieniam struktury do wersji 5.03";
 
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -914,7 +914,7 @@ WHERE WO.NzMiejsceWypl = ''");
 
             splash.Napis = "Zmieniam struktury do wersji 5.04";
 
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }
@@ -940,7 +940,7 @@ WHERE WO.NzMiejsceWypl = ''");
 
             splash.Napis = "Zmieniam struktury do wersji 5.05";
 
-            if (pokazujKomunikaty && ZmianaStruktur.pokazujKomunikaty)
+            if (pokazujKomunikaty)
             {
                 splash.Show();
             }

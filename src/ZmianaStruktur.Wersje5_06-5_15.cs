@@ -13,10 +13,8 @@ namespace Infra.Narzedzia
         bool Wersja5_06()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.06";
-            // The duplicated condition is the same check; the splash shows only when messages are
-            // enabled, but Hide is called either way.
+            // The splash shows only when messages are enabled, but Hide is called either way.
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             // przejscie w tylko odczyt
@@ -62,7 +60,6 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 5.07";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             // przejscie w tylko odczyt
@@ -91,7 +88,6 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 5.08";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             // przejscie w tylko odczyt
@@ -162,7 +158,6 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 5.09";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             // przejscie w tylko odczyt
@@ -236,7 +231,6 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 5.10";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             // przejscie w tylko odczyt
@@ -264,7 +258,6 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 5.11";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             // przejscie w tylko odczyt
@@ -295,7 +288,6 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 5.12";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             // przejscie w tylko odczyt
@@ -326,7 +318,6 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 5.13";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             // przejscie w tylko odczyt
@@ -357,7 +348,6 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 5.14";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             // przejscie w tylko odczyt
@@ -861,7 +851,6 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 5.15";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             // przejscie w tylko odczyt

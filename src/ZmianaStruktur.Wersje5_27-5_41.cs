@@ -20,7 +20,6 @@ namespace Infra.Narzedzia
             ArrayList lista = new ArrayList();
             splash.Napis = "Zmieniam struktury do wersji 5.27";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             if (!this.analBazy.DajSingleMode(true))
@@ -79,7 +78,6 @@ namespace Infra.Narzedzia
             ArrayList lista = new ArrayList();
             splash.Napis = "Zmieniam struktury do wersji 5.28";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             if (!this.analBazy.DajSingleMode(true))
@@ -119,7 +117,6 @@ namespace Infra.Narzedzia
 
             splash.Napis = "Zmieniam struktury do wersji 5.29";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             if (!this.analBazy.DajSingleMode(true))
@@ -144,7 +141,6 @@ namespace Infra.Narzedzia
             ArrayList lista = new ArrayList();
             splash.Napis = "Zmieniam struktury do wersji 5.30";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             if (!this.analBazy.DajSingleMode(true))
@@ -196,7 +192,6 @@ namespace Infra.Narzedzia
             ArrayList lista = new ArrayList();
             splash.Napis = "Zmieniam struktury do wersji 5.31";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             if (!this.analBazy.DajSingleMode(true))
@@ -268,7 +263,6 @@ namespace Infra.Narzedzia
             ArrayList lista = new ArrayList();
             splash.Napis = "Zmieniam struktury do wersji 5.32";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             if (!this.analBazy.DajSingleMode(true))
@@ -296,7 +290,6 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 5.33";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             if (!this.analBazy.DajSingleMode(true))
@@ -366,7 +359,6 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 5.34";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             if (!this.analBazy.DajSingleMode(true))
@@ -413,7 +405,6 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 5.35";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             if (!this.analBazy.DajSingleMode(true))
@@ -480,7 +471,6 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 5.36";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             if (!this.analBazy.DajSingleMode(true))
@@ -534,7 +524,6 @@ namespace Infra.Narzedzia
         {
             splash.Napis = "Zmieniam struktury do wersji 5.37";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             if (!this.analBazy.DajSingleMode(true))
@@ -699,7 +688,6 @@ namespace Infra.Narzedzia
             ArrayList listaPK = new ArrayList();
             splash.Napis = "Zmieniam struktury do wersji 5.38";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             if (!this.analBazy.DajSingleMode(true))
@@ -862,7 +850,6 @@ namespace Infra.Narzedzia
             ArrayList lista = new ArrayList();
             splash.Napis = "Zmieniam struktury do wersji 5.39";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             if (!this.analBazy.DajSingleMode(true))
@@ -891,7 +878,6 @@ namespace Infra.Narzedzia
             ArrayList lista = new ArrayList();
             splash.Napis = "Zmieniam struktury do wersji 5.40";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             if (!this.analBazy.DajSingleMode(true))
@@ -932,7 +918,6 @@ namespace Infra.Narzedzia
             ArrayList lista = new ArrayList();
             splash.Napis = "Zmieniam struktury do wersji 5.41";
             if (pokazujKomunikaty)
-                if (pokazujKomunikaty)
                     splash.Show();
 
             if (!this.analBazy.DajSingleMode(true))

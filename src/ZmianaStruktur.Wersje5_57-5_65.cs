@@ -15,7 +15,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_57()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.57";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             // The database is switched to single mode before any structure changes. Every path
             // that returns true switches it back before returning.
@@ -99,7 +99,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_58()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.58";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -126,7 +126,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_59()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.59";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -165,7 +165,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_60()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.60";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -184,7 +184,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_61()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.61";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -239,7 +239,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_62()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.62";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -267,7 +267,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_63()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.63";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -725,7 +725,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_64()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.64";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -769,7 +769,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_65()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.65";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;

@@ -21,9 +21,9 @@ namespace Infra.Narzedzia
 		{
 			splash.Napis = "Zmieniam struktury do wersji 5.66";
 			
-			// Both operands are the same flag, so the splash is shown only when messages are
-			// shown. Hide is called anyway on the success path.
-			if(pokazujKomunikaty && pokazujKomunikaty) 
+			// The splash is shown only when messages are shown. Hide is called anyway on the
+			// success path.
+			if(pokazujKomunikaty) 
 				splash.Show();
 			
 			// If single mode cannot be obtained the step returns false before making any change.
@@ -115,7 +115,7 @@ ALTER TABLE MDTWplatySzczegolyWITD ALTER COLUMN Odsetki DECIMAL(10,2);
 		{
 			splash.Napis = "Zmieniam struktury do wersji 5.67";
 			
-			if(pokazujKomunikaty && pokazujKomunikaty) 
+			if(pokazujKomunikaty) 
 				splash.Show();
 
 			if(!analBazy.DajSingleMode(true))
@@ -140,7 +140,7 @@ ALTER TABLE MDTWplatySzczegolyWITD ALTER COLUMN Odsetki DECIMAL(10,2);
 		{
 			splash.Napis = "Zmieniam struktury do wersji 5.68";
 			
-			if(pokazujKomunikaty && pokazujKomunikaty) 
+			if(pokazujKomunikaty) 
 				splash.Show();
 			
 			if(!analBazy.DajSingleMode(true))
@@ -165,7 +165,7 @@ ALTER TABLE MDTWplatySzczegolyWITD ALTER COLUMN Odsetki DECIMAL(10,2);
 		{
 			splash.Napis = "Zmieniam struktury do wersji 5.69";
 			
-			if(pokazujKomunikaty && pokazujKomunikaty) 
+			if(pokazujKomunikaty) 
 				splash.Show();
 			
 			if(!analBazy.DajSingleMode(true))
@@ -201,7 +201,7 @@ update KPKalenDaty set RodzajDnia='SS',GodzNom=0, RodzajDniaNorma='SS', GodzNomN
 		{
 			splash.Napis = "Zmieniam struktury do wersji 5.70";
 			
-			if(pokazujKomunikaty && pokazujKomunikaty) 
+			if(pokazujKomunikaty) 
 				splash.Show();
 			
 			if(!analBazy.DajSingleMode(true))
@@ -449,7 +449,7 @@ update KPKalenDaty set RodzajDnia='SS',GodzNom=0, RodzajDniaNorma='SS', GodzNomN
 		{
 			splash.Napis = "Zmieniam struktury do wersji 5.71";
 			
-			if(pokazujKomunikaty && pokazujKomunikaty) 
+			if(pokazujKomunikaty) 
 				splash.Show();
 			
 			if(!analBazy.DajSingleMode(true))
@@ -476,7 +476,7 @@ update KPKalenDaty set RodzajDnia='SS',GodzNom=0, RodzajDniaNorma='SS', GodzNomN
 		{
 			splash.Napis = "Zmieniam struktury do wersji 5.72";
 			
-			if(pokazujKomunikaty && pokazujKomunikaty) 
+			if(pokazujKomunikaty) 
 				splash.Show();
 			
 			if(!analBazy.DajSingleMode(true))
@@ -548,7 +548,7 @@ update KPKalenDaty set RodzajDnia='SS',GodzNom=0, RodzajDniaNorma='SS', GodzNomN
 		{
 			splash.Napis = "Zmieniam struktury do wersji 5.73";
 			
-			if(pokazujKomunikaty && pokazujKomunikaty) 
+			if(pokazujKomunikaty) 
 				splash.Show();
 
 			if(!analBazy.DajSingleMode(true))
@@ -592,7 +592,7 @@ update KPKalenDaty set RodzajDnia='SS',GodzNom=0, RodzajDniaNorma='SS', GodzNomN
 		{
 			splash.Napis = "Zmieniam struktury do wersji 5.74";
 			
-			if(pokazujKomunikaty && pokazujKomunikaty) 
+			if(pokazujKomunikaty) 
 				splash.Show();
 			
 			if(!analBazy.DajSingleMode(true))
@@ -659,7 +659,7 @@ update KPKalenDaty set RodzajDnia='SS',GodzNom=0, RodzajDniaNorma='SS', GodzNomN
 		{
 			splash.Napis = "Zmieniam struktury do wersji 5.75";
 			
-			if(pokazujKomunikaty && pokazujKomunikaty) 
+			if(pokazujKomunikaty) 
 				splash.Show();
 			
 			if(!analBazy.DajSingleMode(true))

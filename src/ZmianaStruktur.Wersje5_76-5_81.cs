@@ -10,7 +10,7 @@ namespace Infra.Narzedzia {
         private bool Wersja5_76()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.76";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
             // Single mode must be obtained before any structure is touched. If it cannot be had,
             // the step reports failure with nothing in this version changed.
             if (!analBazy.DajSingleMode(true))
@@ -110,7 +110,7 @@ UNION
         private bool Wersja5_77()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.77";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
             ArrayList listaDefPol = new ArrayList();
@@ -198,7 +198,7 @@ UNION
         private bool Wersja5_78()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.78";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
 
@@ -239,7 +239,7 @@ UNION
         private bool Wersja5_79()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.79";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
 
@@ -846,7 +846,7 @@ UNION
         private bool Wersja5_80()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.80";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
 
@@ -869,7 +869,7 @@ UNION
         private bool Wersja5_81()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.81";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
 

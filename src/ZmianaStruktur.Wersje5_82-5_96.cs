@@ -18,7 +18,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_82()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.82";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             // If single mode cannot be obtained, nothing in this step is changed yet, so returning
             // here leaves the schema as it was.
@@ -154,7 +154,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_83()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.83";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -174,7 +174,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_84()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.84";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -194,7 +194,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_85()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.85";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -216,7 +216,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_86()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.86";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
 
             // Widening NrDokumentu needs the foreign keys between these four tables dropped first,
@@ -327,7 +327,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_87()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.87";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -371,7 +371,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_88()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.88";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -397,7 +397,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_89()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.89";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -438,7 +438,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_90()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.90";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -465,7 +465,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_91()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.91";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -546,7 +546,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_92()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.92";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -770,7 +770,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_94()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.94";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -827,7 +827,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_95()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.95";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;
@@ -851,7 +851,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_96()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.96";
-            if (pokazujKomunikaty && pokazujKomunikaty)
+            if (pokazujKomunikaty)
                 splash.Show();
             if (!analBazy.DajSingleMode(true))
                 return false;

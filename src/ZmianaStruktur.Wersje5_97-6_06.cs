@@ -30,7 +30,7 @@ namespace Infra.Narzedzia
             splash.Napis = "Zmieniam struktury do wersji 5.97";
             // The progress window is shown only when messages are on. With messages off, errors
             // only reach ostatniKomunikat.
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             // wprowadzenie trybu single - stan na true - zablokowanie wszystkich programów
             // korzystających z bazy
@@ -108,7 +108,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_98()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.98";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             // wprowadzenie trybu single - stan na true - zablokowanie wszystkich programów
             // korzystających z bazy
@@ -146,7 +146,7 @@ namespace Infra.Narzedzia
         private bool Wersja5_99()
         {
             splash.Napis = "Zmieniam struktury do wersji 5.99";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             // wprowadzenie trybu single - stan na true - zablokowanie wszystkich programów
             // korzystających z bazy
@@ -172,7 +172,7 @@ namespace Infra.Narzedzia
         private bool Wersja6_01()
         {
             splash.Napis = "Zmieniam struktury do wersji 6.01";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             // wprowadzenie trybu single - stan na true - zablokowanie wszystkich programów
             // korzystających z bazy
@@ -242,7 +242,7 @@ namespace Infra.Narzedzia
         private bool Wersja6_02()
         {
             splash.Napis = "Zmieniam struktury do wersji 6.02";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             // wprowadzenie trybu single - stan na true - zablokowanie wszystkich programów
             // korzystających z bazy
@@ -889,7 +889,7 @@ namespace Infra.Narzedzia
         private bool Wersja6_03()
         {
             splash.Napis = "Zmieniam struktury do wersji 6.03";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             // wprowadzenie trybu single - stan na true - zablokowanie wszystkich programów
             // korzystających z bazy
@@ -915,7 +915,7 @@ namespace Infra.Narzedzia
         private bool Wersja6_04()
         {
             splash.Napis = "Zmieniam struktury do wersji 6.04";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             // wprowadzenie trybu single - stan na true - zablokowanie wszystkich programów
             // korzystających z bazy
@@ -993,7 +993,7 @@ namespace Infra.Narzedzia
         private bool Wersja6_05()
         {
             splash.Napis = "Zmieniam struktury do wersji 6.05";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             // wprowadzenie trybu single - stan na true - zablokowanie wszystkich programów
             // korzystających z bazy
@@ -1018,7 +1018,7 @@ namespace Infra.Narzedzia
         private bool Wersja6_06()
         {
             splash.Napis = "Zmieniam struktury do wersji 6.06";
-            if (pokazujKomunikaty && pokazujKomunikaty) splash.Show();
+            if (pokazujKomunikaty) splash.Show();
 
             // wprowadzenie trybu single - stan na true - zablokowanie wszystkich programów
             // korzystających z bazy
