@@ -715,7 +715,7 @@ namespace Infra.Narzedzia
             KluczeObce xkc;
           
             q = "select CONSTRAINT_NAME from INFORMATION_SCHEMA.TABLE_CONSTRAINTS where TABLE_NAME='" + tabela.Replace("'", "''") + "' " +
-                "and CONSTRAINT_TYPE='PRIMARY KEY'"; ;
+                "and CONSTRAINT_TYPE='PRIMARY KEY'";
             DataTable dtd = baza.PolDajDT_DA(q);
             bool pustydataset = false;
             KluczeObce tmp = new KluczeObce();
@@ -1255,7 +1255,7 @@ namespace Infra.Narzedzia
             }
             catch
             {
-                return false; ;
+                return false;
             }
         }
 

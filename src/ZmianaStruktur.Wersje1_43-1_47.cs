@@ -67,9 +67,9 @@ namespace Infra.Narzedzia
             if (!this.analBazy.UsunPolaTabeli("FKDokKontrahenci", list)) { return false; }
             list.Clear();
             // The first argument looks like the column position, so these two bit columns are
-            // placed at positions 15 and 18 (0x12), both defaulting to 0.
+            // placed at positions 15 and 18, both defaulting to 0.
             list.Add(new DefPolTabeli(15, "DekretRoznicaKorsowaWN", "bit", 1, 0, 0, "0", false, "0"));
-            list.Add(new DefPolTabeli(0x12, "DekretRoznicaKorsowaMA", "bit", 1, 0, 0, "0", false, "0"));
+            list.Add(new DefPolTabeli(18, "DekretRoznicaKorsowaMA", "bit", 1, 0, 0, "0", false, "0"));
             if (!this.analBazy.DodajPolaDoTabeli("FKDekrety", list)) { return false; }
             if (!this.analBazy.ZmienNazweKolumny("FKDekretyWaluta", "DekretTataKursuWN", "DekretDataKursuWN")) { return false; }
             if (!this.analBazy.ZmienNazweKolumny("FKDekretyWaluta", "RursRozlWN", "KursRozlWN")) { return false; }
@@ -472,7 +472,7 @@ namespace Infra.Narzedzia
             list.Add(new DefPolTabeli(0, "KodSklUbezp", "varchar", 8, 0, 0, "", false));
             if (!analBazy.ZmienDefPol("KPSlSklZUS", list)) { return false; }
             list.Clear();
-            list.Add(new DefPolTabeli(0xb, "KodDniUbezp", "varchar", 8, 0, 0, "", false));
+            list.Add(new DefPolTabeli(11, "KodDniUbezp", "varchar", 8, 0, 0, "", false));
             if (!analBazy.DodajPolaDoTabeli("KPSlSklZUS", list)) { return false; }
 
             list.Clear();

@@ -206,7 +206,7 @@ namespace Infra.Narzedzia
                 int pozDwPunk = zrodlo.IndexOf(":");
                 if(pozDwPunk < 0) pozDwPunk = zrodlo.IndexOf(" ");
                 if(pozDwPunk >= 0 && pozDwPunk < zrodlo.Length) {
-                    string zrodNick = zrodlo.Substring(pozDwPunk + 1, zrodlo.Length - pozDwPunk - 1).Trim(); ;
+                    string zrodNick = zrodlo.Substring(pozDwPunk + 1, zrodlo.Length - pozDwPunk - 1).Trim();
                     // Parameters are passed as AnsiString with the length of each value, matching
                     // the varchar columns. Rows are matched by NrZlec, so duplicate NrZlec values
                     // would all receive the last computed nick.

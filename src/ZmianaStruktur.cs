@@ -66,7 +66,7 @@ namespace Infra.Narzedzia
                     baza.ZamknijPolaczenie();
                     // Only the message is carried over. The original exception type and stack
                     // trace are not kept.
-                    throw new ApplicationException(e.Message); ;
+                    throw new ApplicationException(e.Message);
                 }
 
                 // The connection is closed before the procedure load because WczytajProceduryDla
@@ -94,7 +94,7 @@ namespace Infra.Narzedzia
                     catch
                     {
                     }
-                    throw new ApplicationException(e.Message); ;
+                    throw new ApplicationException(e.Message);
                 }
 
                 // After each step, every table reported by analBazy is recorded in UtilTabele,
