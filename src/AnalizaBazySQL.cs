@@ -2141,6 +2141,10 @@ namespace Infra.Narzedzia
             }
             return true;
         }
+       /// <summary>
+       /// Tryb pracy jednego użytkownika: nic nie przełącza i zawsze zwraca true, więc krok, który
+       /// kończy się przed DajSingleMode(false), niczego nie zostawia zablokowanym.
+       /// </summary>
        public bool DajSingleMode(bool wlacz)
        {
             return true;
