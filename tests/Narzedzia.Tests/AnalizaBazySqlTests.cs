@@ -48,7 +48,7 @@ namespace Narzedzia.Tests
 
             Assert.True(analiza.DodajPolaDoTabeli("XKOP", new ArrayList { new DefPolTabeli(7, "NrAkt", "varchar", 10, 0, 0, "''", false, "CONVERT(varchar(10),NrEwid)") }));
 
-            string skrypt = s.Z("begin tran").Single().Tekst;
+            string skrypt = s.Zawierajace("begin tran").Single().Tekst;
             PoKolei(skrypt,
                 "begin tran",
                 "alter table XKOP drop constraint XSlUS_XKOP_FK1",
@@ -79,11 +79,11 @@ namespace Narzedzia.Tests
             Assert.False(analiza.ZmienDefPol("XKOP", new ArrayList { new DefPolTabeli(3, "Nazwisko", "varchar", 80, 0, 0, "", false, "''") }));
 
             Assert.StartsWith("XKOP:Cannot alter column", AnalizaBazySql.ostatniKomunikat);
-            string skrypt = s.Z("begin tran").Single().Tekst;
+            string skrypt = s.Zawierajace("begin tran").Single().Tekst;
             PoKolei(skrypt, "update XKOP set Nazwisko = '' where Nazwisko is null\nselect @e=@e+@@error",
                 "alter table XKOP alter column Nazwisko varchar(80) not null\nselect @e=@e+@@error",
                 "if @e > 0\n\trollback tran");
-            Assert.Empty(s.Z("create trigger"));
+            Assert.Empty(s.Zawierajace("create trigger"));
         }
 
         [Fact]
@@ -93,7 +93,7 @@ namespace Narzedzia.Tests
 
             Assert.True(analiza.ZmienNazweKolumny("XKOP", "Nazwisko", "NazwiskoPelne"));
 
-            PoKolei(s.Z("begin tran").Single().Tekst,
+            PoKolei(s.Zawierajace("begin tran").Single().Tekst,
                 "exec sp_rename 'XKOP.Nazwisko', 'NazwiskoPelne', 'COLUMN'",
                 "alter table XKOP add constraint XKOP_PK primary key (NrEwid, SySlow)",
                 "alter table XKOP_LOG drop constraint XKOP_LOG_PK",
@@ -119,12 +119,12 @@ namespace Narzedzia.Tests
             Assert.Equal("create table KPKOP_LOG (\n\tNrEwid int not null,\n\tImieOjca varchar(15) null,\n\tOper varchar(10) not null,\n\tDataCzas datetime not null,\n" +
                          "\tAkcja char(1) not null,\n\tLogId int identity(1,1) not null)\n" +
                          "alter table KPKOP_LOG add constraint KPKOP_LOG_PK primary key (NrEwid, Oper, DataCzas, Akcja, LogId)\n",
-                         s.Z("create table KPKOP_LOG").Single().Tekst);
-            string wyzwalacz = s.Z("create trigger KPKOP_LOG_TRG").Single().Tekst;
+                         s.Zawierajace("create table KPKOP_LOG").Single().Tekst);
+            string wyzwalacz = s.Zawierajace("create trigger KPKOP_LOG_TRG").Single().Tekst;
             Assert.Contains("insert into KPKOP_LOG (NrEwid, ImieOjca, Oper, DataCzas, Akcja) select NrEwid, ImieOjca, Oper, DataCzas, 'D' from deleted", wyzwalacz);
             Assert.Contains("'U' from inserted", wyzwalacz);
-            Assert.Empty(s.Z("create table XKOP_LOG"));
-            Assert.Single(s.Z("create table XMedia_LOG"));
+            Assert.Empty(s.Zawierajace("create table XKOP_LOG"));
+            Assert.Single(s.Zawierajace("create table XMedia_LOG"));
         }
 
         [Fact]
@@ -140,8 +140,8 @@ namespace Narzedzia.Tests
 
             Assert.Equal(kopia, File.ReadAllBytes(plik));
             File.Delete(plik);
-            Assert.Equal(new object[] { "Infra", "D:\\kopie\\Infra.bak" }, s.Z("backup database @0 to disk = @1").Last().Wartosci());
-            Assert.Single(s.Z("CREATE TABLE _Tymczasowa (Plik image)"));
+            Assert.Equal(new object[] { "Infra", "D:\\kopie\\Infra.bak" }, s.Zawierajace("backup database @0 to disk = @1").Last().Wartosci());
+            Assert.Single(s.Zawierajace("CREATE TABLE _Tymczasowa (Plik image)"));
         }
 
         /// <summary>SQL.TXT w katalogu bieżącym, procedury zapisane w bazie pod numerem 2.</summary>
@@ -172,9 +172,9 @@ namespace Narzedzia.Tests
             Assert.True(ZmienWersjeProc(4));
 
             Assert.Equal(new[] { "create procedure P3 as select 3", "create procedure P3b as select 3", "create procedure P4 as select 4" },
-                s.Z("create procedure").Select(z => z.Tekst.Trim()).ToArray());
-            Assert.Equal((short)4, s.Z("UPDATE XWersjaDB SET Numer1=@0").Single().Wartosci()[0]);
-            Assert.All(s.Z("create procedure").Concat(s.Z("UPDATE XWersjaDB")), z => Assert.Equal("zatwierdzona", z.Transakcja));
+                s.Zawierajace("create procedure").Select(z => z.Tekst.Trim()).ToArray());
+            Assert.Equal((short)4, s.Zawierajace("UPDATE XWersjaDB SET Numer1=@0").Single().Wartosci()[0]);
+            Assert.All(s.Zawierajace("create procedure").Concat(s.Zawierajace("UPDATE XWersjaDB")), z => Assert.Equal("zatwierdzona", z.Transakcja));
             Assert.Equal("", AnalizaBazySql.ostatniKomunikat);
         }
 
@@ -186,8 +186,8 @@ namespace Narzedzia.Tests
             ZmienWersjeProc(4);
 
             Assert.Contains("Incorrect syntax", AnalizaBazySql.ostatniKomunikat);
-            Assert.Empty(s.Z("UPDATE XWersjaDB"));
-            Assert.All(s.Z("create procedure"), z => Assert.Equal("wycofana", z.Transakcja));
+            Assert.Empty(s.Zawierajace("UPDATE XWersjaDB"));
+            Assert.All(s.Zawierajace("create procedure"), z => Assert.Equal("wycofana", z.Transakcja));
         }
 
         [Fact]
@@ -200,7 +200,7 @@ namespace Narzedzia.Tests
             Assert.True(analiza.RestoreDataBase("Infra", "D:\\kopie\\Infra.bak", false));
 
             Assert.Equal(new object[] { "Infra", "D:\\kopie\\Infra.bak", "Infra", "C:\\dane\\Infra.mdf", "Infra_log", "C:\\dane\\Infra_log.ldf" },
-                s.Z("restore database @0").Single().Wartosci());
+                s.Zawierajace("restore database @0").Single().Wartosci());
         }
     }
 }

@@ -36,16 +36,16 @@ namespace Narzedzia.Tests
             Assert.True(DaneInstalacyjne.DefFKDane(24, s.Baza, "JAN"));
 
             Assert.Equal(new object[] { (short)24, "Korekta+", "Korekta dodatnia obrót krajowy - DZ.U.Z. 30. 30.11.2012 poz.1342", true, "JAN" },
-                s.Z("insert into FKVatSymbOperacji")[0].Wartosci());
-            Zapis znak = s.Z("insert into FKParGlob").Single(z => (string)z.Wartosci()[1] == "10ZnakR");
+                s.Zawierajace("insert into FKVatSymbOperacji")[0].Wartosci());
+            Zapis znak = s.Zawierajace("insert into FKParGlob").Single(z => (string)z.Wartosci()[1] == "10ZnakR");
             Assert.Equal(new object[] { (short)24, "10ZnakR", "C", "Znak rozdz. analityki konta", "100TPK", "Plan kont", "-",
                 "Znak rozdzielający analityki konta np. 100/10/A502 lub 200-10-A502.", "", true, "INSTALACJA" }, znak.Wartosci().Take(11).ToArray());
-            Assert.Equal((short)0, s.Z("insert into FKParGlob").Single(z => (string)z.Wartosci()[1] == "010FEPAOdbiorcy").Wartosci()[0]);
-            Zapis kodCN = s.Z("insert into PPParGlob").First();
+            Assert.Equal((short)0, s.Zawierajace("insert into FKParGlob").Single(z => (string)z.Wartosci()[1] == "010FEPAOdbiorcy").Wartosci()[0]);
+            Zapis kodCN = s.Zawierajace("insert into PPParGlob").First();
             Assert.Contains("DodOpisParam, TabelaListaWartosci,", kodCN.Tekst);
             Assert.Equal(new object[] { (short)24, "KodCN", "C", "Kod CN towaru" }, kodCN.Wartosci().Take(4).ToArray());
-            Assert.Equal(12, s.Z("insert into PPParGlob").Count);
-            Assert.Equal(2, s.Z("insert into FKVatSymbOperacji").Count);
+            Assert.Equal(12, s.Zawierajace("insert into PPParGlob").Count);
+            Assert.Equal(2, s.Zawierajace("insert into FKVatSymbOperacji").Count);
             Assert.Equal("", DaneInstalacyjne.ostatniKomunikat);
         }
 
@@ -65,7 +65,7 @@ namespace Narzedzia.Tests
 
             Assert.True(DaneInstalacyjne.DefFKOkresySprawozdawcze(24, s.Baza, "JAN"));
 
-            string[] wstawienia = s.Z("insert into FKOkresySprawozdawcze").Select(z => z.Tekst).ToArray();
+            string[] wstawienia = s.Zawierajace("insert into FKOkresySprawozdawcze").Select(z => z.Tekst).ToArray();
             Assert.Equal(1 + 1 + 1 + 11, wstawienia.Length);
             Assert.Contains("values (24,2024, 0, 'NFK', 'O'", wstawienia[0]);
             Assert.Contains("values (24,2024, 90, 'NFK', 'N'", wstawienia[1]);
@@ -84,8 +84,8 @@ namespace Narzedzia.Tests
 
             Assert.StartsWith("Violation of PRIMARY KEY", DaneInstalacyjne.ostatniKomunikat);
             Assert.EndsWith(" FKParGlob", DaneInstalacyjne.ostatniKomunikat);
-            Assert.Equal(12, s.Z("insert into PPParGlob").Count);
-            string sql = s.Z("insert into FKParGlob")[0].Tekst;
+            Assert.Equal(12, s.Zawierajace("insert into PPParGlob").Count);
+            string sql = s.Zawierajace("insert into FKParGlob")[0].Tekst;
             Assert.Contains("if not exists\n               (select * from FKParGlob where OkresO=@0 and SyParam=@1)", sql.Replace("\r", ""));
             Assert.Contains("update FKParGlob set Typ=@2, NaParam=@3, SyGrupy=@4, NaGrupy=@5, DodOpisParam=@7, Oper=@10, DataCzas=@11", sql);
             Assert.DoesNotContain("TekstParam=", sql);

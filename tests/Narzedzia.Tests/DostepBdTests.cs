@@ -93,10 +93,10 @@ namespace Narzedzia.Tests
                 b.ZamknijPolaczenie();
                 b.PolBezW("update D set x=1");
 
-                Assert.Equal("zatwierdzona", s.Z("update A")[0].Transakcja);
-                Assert.Equal("zatwierdzona", s.Z("update B")[0].Transakcja);
-                Assert.Equal("wycofana", s.Z("update C")[0].Transakcja);
-                Assert.Equal("", s.Z("update D")[0].Transakcja);
+                Assert.Equal("zatwierdzona", s.Zawierajace("update A")[0].Transakcja);
+                Assert.Equal("zatwierdzona", s.Zawierajace("update B")[0].Transakcja);
+                Assert.Equal("wycofana", s.Zawierajace("update C")[0].Transakcja);
+                Assert.Equal("", s.Zawierajace("update D")[0].Transakcja);
             }
         }
 

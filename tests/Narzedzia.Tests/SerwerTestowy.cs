@@ -40,7 +40,7 @@ namespace Narzedzia.Tests
         }
 
         /// <summary>The statements whose text contains fragment (case ignored).</summary>
-        public List<Zapis> Z(string fragment)
+        public List<Zapis> Zawierajace(string fragment)
         {
             return Zapisy.Where(z => z.Tekst.IndexOf(fragment, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
         }

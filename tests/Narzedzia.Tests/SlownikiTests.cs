@@ -25,14 +25,14 @@ namespace Narzedzia.Tests
                 Funkcje odczytana = Funkcje.DajObiekt("KP01");
                 DataSet ds = Funkcje.DajWszystko(new DataSet());
 
-                Zapis dopisz = s.Z("insert into Funkcje")[0];
+                Zapis dopisz = s.Zawierajace("insert into Funkcje")[0];
                 Assert.Equal(new object[] { "KADRY", "KP01", "Kartoteka", null, true, false, null, 5 }, dopisz.Wartosci());
-                Assert.Equal(2, s.Z("update Funkcje").Count);
-                Assert.Equal("KP01", s.Z("update Funkcje")[1].Wartosci()[8]);
-                Assert.Equal(new object[] { "KP01" }, s.Z("delete from Funkcje")[0].Wartosci());
-                Assert.Equal("zatwierdzona", s.Z("delete from Funkcje")[0].Transakcja);
-                Assert.Equal("zatwierdzona", s.Z("update Funkcje")[1].Transakcja);
-                Assert.Equal(new object[] { "KP01" }, s.Z("where funkcja=@0")[0].Wartosci());
+                Assert.Equal(2, s.Zawierajace("update Funkcje").Count);
+                Assert.Equal("KP01", s.Zawierajace("update Funkcje")[1].Wartosci()[8]);
+                Assert.Equal(new object[] { "KP01" }, s.Zawierajace("delete from Funkcje")[0].Wartosci());
+                Assert.Equal("zatwierdzona", s.Zawierajace("delete from Funkcje")[0].Transakcja);
+                Assert.Equal("zatwierdzona", s.Zawierajace("update Funkcje")[1].Transakcja);
+                Assert.Equal(new object[] { "KP01" }, s.Zawierajace("where funkcja=@0")[0].Wartosci());
 
                 Assert.Equal("Kartoteka", odczytana.funkcjaNazwa);
                 Assert.Null(odczytana.opis);
@@ -56,10 +56,10 @@ namespace Narzedzia.Tests
                 g.Modyfikuj();
                 g.Usun();
 
-                Assert.Equal(new object[] { "KADRY", null, null }, s.Z("insert into Grupy")[0].Wartosci());
-                Assert.Equal(new object[] { "KADRY", null, null, "KADRY" }, s.Z("update Grupy")[0].Wartosci());
-                Assert.Equal(new object[] { "KADRY" }, s.Z("delete from Grupy")[0].Wartosci());
-                Assert.Equal("zatwierdzona", s.Z("delete from Grupy")[0].Transakcja);
+                Assert.Equal(new object[] { "KADRY", null, null }, s.Zawierajace("insert into Grupy")[0].Wartosci());
+                Assert.Equal(new object[] { "KADRY", null, null, "KADRY" }, s.Zawierajace("update Grupy")[0].Wartosci());
+                Assert.Equal(new object[] { "KADRY" }, s.Zawierajace("delete from Grupy")[0].Wartosci());
+                Assert.Equal("zatwierdzona", s.Zawierajace("delete from Grupy")[0].Transakcja);
                 Grupy odczytana = Grupy.DajObiekt("KADRY");
                 Assert.Equal("Kadry i płace", odczytana.opis);
                 Assert.Null(odczytana.lp);
@@ -81,9 +81,9 @@ namespace Narzedzia.Tests
                 k.Modyfikuj();
                 k.Usun();
 
-                Assert.Equal(new object[] { "DOK", "Dokumenty", 2 }, s.Z("insert into Kategorie")[0].Wartosci());
-                Assert.Equal(new object[] { "DOK", "Dokumenty", 2, "DOK" }, s.Z("update Kategorie")[0].Wartosci());
-                Assert.Equal(new object[] { "DOK" }, s.Z("delete from Kategorie")[0].Wartosci());
+                Assert.Equal(new object[] { "DOK", "Dokumenty", 2 }, s.Zawierajace("insert into Kategorie")[0].Wartosci());
+                Assert.Equal(new object[] { "DOK", "Dokumenty", 2, "DOK" }, s.Zawierajace("update Kategorie")[0].Wartosci());
+                Assert.Equal(new object[] { "DOK" }, s.Zawierajace("delete from Kategorie")[0].Wartosci());
                 Assert.True(Kategorie.CzyIstnieje("DOK"));
                 Assert.Equal(2, Kategorie.DajObiekt("DOK").lp);
                 Assert.NotNull(Kategorie.DajWszystko(new DataSet()).Tables["Kategorie"].Rows.Find("DOK"));
@@ -103,11 +103,11 @@ namespace Narzedzia.Tests
                 k.Modyfikuj();
                 k.Usun();
 
-                Zapis dopisz = s.Z("insert into Kolumny")[0];
+                Zapis dopisz = s.Zawierajace("insert into Kolumny")[0];
                 Assert.Equal(new object[] { "KP01", (short)3, null }, dopisz.Wartosci());
                 Assert.Contains("@1 smallint", dopisz.Deklaracja);
-                Assert.Equal(new object[] { "KP01", (short)3, null, "KP01", (short)3 }, s.Z("update Kolumny")[0].Wartosci());
-                Assert.Equal(new object[] { "KP01", (short)3 }, s.Z("delete from Kolumny")[0].Wartosci());
+                Assert.Equal(new object[] { "KP01", (short)3, null, "KP01", (short)3 }, s.Zawierajace("update Kolumny")[0].Wartosci());
+                Assert.Equal(new object[] { "KP01", (short)3 }, s.Zawierajace("delete from Kolumny")[0].Wartosci());
                 Assert.Equal("Nazwisko", Kolumny.DajObiekt("KP01", 3).kolumnaNazwa);
                 Assert.NotNull(Kolumny.DajWszystko(new DataSet()).Tables["Kolumny"].Rows.Find(new object[] { "KP01", (short)3 }));
             }
@@ -126,9 +126,9 @@ namespace Narzedzia.Tests
                 t.Modyfikuj();
                 t.Usun();
 
-                Assert.Equal(new object[] { "DOK", "FV", "Faktura", 1 }, s.Z("insert into Typy")[0].Wartosci());
-                Assert.Equal(new object[] { "DOK", "FV", "Faktura", 1, "DOK", "FV" }, s.Z("update Typy")[0].Wartosci());
-                Assert.Equal(new object[] { "DOK", "FV" }, s.Z("delete from Typy")[0].Wartosci());
+                Assert.Equal(new object[] { "DOK", "FV", "Faktura", 1 }, s.Zawierajace("insert into Typy")[0].Wartosci());
+                Assert.Equal(new object[] { "DOK", "FV", "Faktura", 1, "DOK", "FV" }, s.Zawierajace("update Typy")[0].Wartosci());
+                Assert.Equal(new object[] { "DOK", "FV" }, s.Zawierajace("delete from Typy")[0].Wartosci());
                 Assert.Equal("Faktura", Typy.DajObiekt("DOK", "FV").opis);
                 Assert.NotNull(Typy.DajWszystko(new DataSet()).Tables["Typy"].Rows.Find(new object[] { "DOK", "FV" }));
             }
@@ -147,9 +147,9 @@ namespace Narzedzia.Tests
                 t.Modyfikuj();
                 t.Usun();
 
-                Assert.Equal(new object[] { "DOK", "FV", "KSIEG" }, s.Z("insert into TypyGrupy")[0].Wartosci());
-                Assert.Equal(new object[] { "DOK", "FV", "KSIEG", "DOK", "FV", "KSIEG" }, s.Z("update TypyGrupy")[0].Wartosci());
-                Assert.Equal(new object[] { "DOK", "FV", "KSIEG" }, s.Z("delete from TypyGrupy")[0].Wartosci());
+                Assert.Equal(new object[] { "DOK", "FV", "KSIEG" }, s.Zawierajace("insert into TypyGrupy")[0].Wartosci());
+                Assert.Equal(new object[] { "DOK", "FV", "KSIEG", "DOK", "FV", "KSIEG" }, s.Zawierajace("update TypyGrupy")[0].Wartosci());
+                Assert.Equal(new object[] { "DOK", "FV", "KSIEG" }, s.Zawierajace("delete from TypyGrupy")[0].Wartosci());
                 Assert.Equal("KSIEG", TypyGrupy.DajObiekt("DOK", "FV", "KSIEG").grupa);
                 Assert.NotNull(TypyGrupy.DajWszystko(new DataSet()).Tables["TypyGrupy"].Rows.Find(new object[] { "DOK", "FV", "KSIEG" }));
             }
@@ -183,7 +183,7 @@ namespace Narzedzia.Tests
                 Assert.Null(Funkcje.DajObiekt("BRAK"));
                 Assert.False(Funkcje.CzyIstnieje("BRAK"));
                 Assert.Null(Typy.DajObiekt("DOK", null));
-                Assert.Equal(new object[] { "DOK", null }, s.Z("from Typy")[0].Wartosci());
+                Assert.Equal(new object[] { "DOK", null }, s.Zawierajace("from Typy")[0].Wartosci());
             }
         }
 

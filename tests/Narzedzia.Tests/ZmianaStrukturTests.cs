@@ -65,8 +65,8 @@ namespace Narzedzia.Tests
             int wersja606 = Pozycja("update XWersjaDb set Numer1=6, Numer2=6");
             Assert.True(0 < krok605 && krok605 < wersja605 && wersja605 < krok606 && krok606 < wersja606);
             Assert.Contains("where ModulDll=''", s.Zapisy[wersja606].Tekst);
-            Assert.Equal(2, s.Z("update XWersjaDb set Numer1=0, DataAktual=getdate(), ModulDll='PROC'").Count);
-            Assert.Equal(2, s.Z("UPDATE XWersjaDB SET Numer1=0 WHERE ModulDll='PROC'").Count);
+            Assert.Equal(2, s.Zawierajace("update XWersjaDb set Numer1=0, DataAktual=getdate(), ModulDll='PROC'").Count);
+            Assert.Equal(2, s.Zawierajace("UPDATE XWersjaDB SET Numer1=0 WHERE ModulDll='PROC'").Count);
         }
 
         [Fact]
@@ -77,8 +77,8 @@ namespace Narzedzia.Tests
             DajWersjeBazy();
 
             Assert.Equal("Nie powiodła się zmiana struktur tabel do wersji 6.5", AnalizaBazySql.ostatniKomunikat);
-            Assert.Empty(s.Z("update XWersjaDb set Numer1=6"));
-            Assert.Empty(s.Z("EMParGlob"));
+            Assert.Empty(s.Zawierajace("update XWersjaDb set Numer1=6"));
+            Assert.Empty(s.Zawierajace("EMParGlob"));
         }
 
         [Fact]
@@ -97,7 +97,7 @@ namespace Narzedzia.Tests
             BazaWWersji(44, 0, 3);
             DajWersjeBazy();
 
-            Assert.Contains("update HBWBKontrahentSchemat set Schemat = '' where Schemat is null", s.Z("HBWBKontrahentSchemat set Schemat").Single().Tekst);
+            Assert.Contains("update HBWBKontrahentSchemat set Schemat = '' where Schemat is null", s.Zawierajace("HBWBKontrahentSchemat set Schemat").Single().Tekst);
         }
 
         [Fact]
@@ -108,8 +108,8 @@ namespace Narzedzia.Tests
             s.Serwer.DodajBlad("drop table KPImportZLAUmowy", "Cannot drop the table 'KPImportZLAUmowy', because it does not exist");
             DajWersjeBazy();
 
-            Assert.Single(s.Z("drop table KPImportZLA"));
-            Assert.NotEmpty(s.Z("update XWersjaDb set Numer1=3, Numer2=68"));
+            Assert.Single(s.Zawierajace("drop table KPImportZLA"));
+            Assert.NotEmpty(s.Zawierajace("update XWersjaDb set Numer1=3, Numer2=68"));
         }
 
         [Fact]
@@ -119,8 +119,8 @@ namespace Narzedzia.Tests
             s.Serwer.DodajOdpowiedz("rok=2019 and SymbPit='PIT-11' and NumerWzoru=25", "KodPrzych varchar, NrPolaPrzych smallint", "P1 | NULL");
             DajWersjeBazy();
 
-            Assert.Equal(new object[] { "P1", null }, s.Z("values (2020, @0, 'PIT-11', 26, @1,").Single().Wartosci());
-            Assert.NotEmpty(s.Z("update XWersjaDb set Numer1=4, Numer2=92"));
+            Assert.Equal(new object[] { "P1", null }, s.Zawierajace("values (2020, @0, 'PIT-11', 26, @1,").Single().Wartosci());
+            Assert.NotEmpty(s.Zawierajace("update XWersjaDb set Numer1=4, Numer2=92"));
         }
 
         [Fact]
@@ -139,9 +139,9 @@ namespace Narzedzia.Tests
             DajWersjeBazy();
 
             Assert.Equal(new[] { "create procedure P2 as select 2", "create procedure P3 as select 3" },
-                s.Z("create procedure").Select(z => z.Tekst).ToArray());
-            Assert.Contains("DROP PROCEDURE P2", s.Z("IF OBJECT_ID('P2')")[0].Tekst);
-            Assert.Equal("zatwierdzona", s.Z("UPDATE XWersjaDB SET Numer1=3 WHERE ModulDll='PROC'")[0].Transakcja);
+                s.Zawierajace("create procedure").Select(z => z.Tekst).ToArray());
+            Assert.Contains("DROP PROCEDURE P2", s.Zawierajace("IF OBJECT_ID('P2')")[0].Tekst);
+            Assert.Equal("zatwierdzona", s.Zawierajace("UPDATE XWersjaDB SET Numer1=3 WHERE ModulDll='PROC'")[0].Transakcja);
         }
     }
 }
