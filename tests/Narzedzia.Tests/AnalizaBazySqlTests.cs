@@ -27,7 +27,7 @@ namespace Narzedzia.Tests
 
         private void TabelaXKOP()
         {
-            s.Serwer.WczytajOdpowiedzi(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Dane", "XKOP.odp"));
+            s.Serwer.WczytajOdpowiedzi(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Dane", "XKOP.txt"));
         }
 
         private static void PoKolei(string tekst, params string[] fragmenty)
