@@ -82,8 +82,7 @@ namespace Infra.Narzedzia
                 {
                     // newNrProc is the highest procedure number loaded for this version. The lower
                     // bound comes from the PROC row in XWersjaDb.
-                    int nrProc = newNrProc;
-                    WczytajProceduryDla(x, y, nrProc, ref wersjaProc);
+                    WczytajProceduryDla(x, y, newNrProc, ref wersjaProc);
                 }
                 catch (Exception e)
                 {
