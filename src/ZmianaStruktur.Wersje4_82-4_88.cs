@@ -625,7 +625,7 @@ namespace Infra.Narzedzia
             Konto30Na50("FKNagObEwWzorce - ZakresOd", nazwyTabel, kluczeObce, parentKontaTabele);
             Konto30Na50("FKNagObEwWzorce - ZakresDo", nazwyTabel, kluczeObce, parentKontaTabele);
             Konto30Na50("FKNagObEwWzorce - Obraz", nazwyTabel, kluczeObce, parentKontaTabele);
-            Konto30Na50("FKRdekrety - OstatnieKonto", nazwyTabel, kluczeObce, parentKontaTabele);
+            Konto30Na50("FKRDekrety - OstatnieKonto", nazwyTabel, kluczeObce, parentKontaTabele);
             Konto30Na50("FKRDekretyRozliczenia - OstatnieKonto", nazwyTabel, kluczeObce, parentKontaTabele);
             Konto30Na50("FKRDekretyRozliczeniaTemp - OstatnieKonto", nazwyTabel, kluczeObce, parentKontaTabele);
             Konto30Na50("FKRejestry - Konto", nazwyTabel, kluczeObce, parentKontaTabele);
