@@ -624,33 +624,23 @@ namespace Infra.Narzedzia
             // zmiana relacji FKDekretyKlucz_FKDekrety na on delete = set null
 
             listaDanych = analBazy.UsunFKMiedzyTabelami("FKDekrety", "FKDekretyKlucz");
-            string[] regulyUsun = new string[listaDanych.Count];
-            string[] regulyZmien = new string[listaDanych.Count];
+            ArrayList dawneKlucze = new ArrayList(listaDanych);
             // KluczeObce is cast, changed and written back by index. If it is a value type, the
             // assignment back is what keeps the change. When no key was found, the list is empty
             // and DodajFK receives nothing to add.
             for (int i = 0; i < listaDanych.Count; i++)
             {
                 KluczeObce kl = (KluczeObce)listaDanych[i];
-                regulyUsun[i] = kl.deleteRule;
-                regulyZmien[i] = kl.updateRule;
                 kl.deleteRule = "set null";
                 kl.updateRule = "cascade";
                 listaDanych[i] = kl;
             }
 
             // If this call fails, the keys removed above are restored with their original rules
-            // before the step returns.
+            // (dawneKlucze, copied before the rules changed) before the step returns.
             if (!analBazy.DodajFK("FKDekretyKlucz", listaDanych))
             {
-                for (int i = 0; i < listaDanych.Count; i++)
-                {
-                    KluczeObce kl = (KluczeObce)listaDanych[i];
-                    kl.deleteRule = regulyUsun[i];
-                    kl.updateRule = regulyZmien[i];
-                    listaDanych[i] = kl;
-                }
-                analBazy.DodajFK("FKDekretyKlucz", listaDanych);
+                analBazy.DodajFK("FKDekretyKlucz", dawneKlucze);
                 return false;
             }
 
