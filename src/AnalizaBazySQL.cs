@@ -1234,23 +1234,19 @@ namespace Infra.Narzedzia
             {
                 // w zależności od nazwy tabeli (długość) nazwa jest nieco inna
                 // dotyczy postfiksa domyślnej wartości pola
-                string n = baza.PolDajStr( @"select top 1 OBJECT_NAME(OBJECT_ID) FROM sys.objects WHERE type_desc LIKE '%CONSTRAINT' and 
-                         object_name(parent_object_id)=" + "'" + pTabela.Replace("'", "''") + "' and object_name(object_id) like 'DF__"+pTabela.Substring(0,pTabela.Length>9?9:pTabela.Length).Replace("'", "''")+"_%'");
-                if (n != null && n.Length > 0)
-                    baza.PolBezW(@" alter table " + pTabela + " drop constraint " + n);
-                n = baza.PolDajStr( @"select top 1 OBJECT_NAME(OBJECT_ID) FROM sys.objects WHERE type_desc LIKE '%CONSTRAINT' and 
-                         object_name(parent_object_id)=" + "'" + pTabela.Replace("'", "''") + "' and object_name(object_id) like 'DF__" + pTabela.Substring(0, pTabela.Length>8 ? 8 : pTabela.Length).Replace("'", "''") + "_%'");
-                if (n != null && n.Length > 0)
-                    baza.PolBezW(@" alter table " + pTabela + " drop constraint " + n);
+                foreach (DataRow n in baza.PolDajDT_DA(@"select OBJECT_NAME(OBJECT_ID) FROM sys.objects WHERE type_desc LIKE '%CONSTRAINT' and 
+                         object_name(parent_object_id)=" + "'" + pTabela.Replace("'", "''") + "' and object_name(object_id) like 'DF__"+pTabela.Substring(0,pTabela.Length>9?9:pTabela.Length).Replace("'", "''")+"_%'").Rows)
+                    baza.PolBezW(@" alter table " + pTabela + " drop constraint " + n[0]);
+                foreach (DataRow n in baza.PolDajDT_DA(@"select OBJECT_NAME(OBJECT_ID) FROM sys.objects WHERE type_desc LIKE '%CONSTRAINT' and 
+                         object_name(parent_object_id)=" + "'" + pTabela.Replace("'", "''") + "' and object_name(object_id) like 'DF__" + pTabela.Substring(0, pTabela.Length>8 ? 8 : pTabela.Length).Replace("'", "''") + "_%'").Rows)
+                    baza.PolBezW(@" alter table " + pTabela + " drop constraint " + n[0]);
                 //to samo dla log-a
-                n = baza.PolDajStr( @"select top 1 OBJECT_NAME(OBJECT_ID) FROM sys.objects WHERE type_desc LIKE '%CONSTRAINT' and 
-                                 object_name(parent_object_id)=" + "'" + pTabela.Replace("'", "''") + "_LOG' and object_name(object_id) like 'DF__" + pTabela.Substring(0, pTabela.Length > 9 ? 9 : pTabela.Length).Replace("'", "''") + "_%'");
-                if (n != null && n.Length > 0)
-                    baza.PolBezW(@" alter table " + pTabela + "_LOG drop constraint " + n);
-                n = baza.PolDajStr(@"select top 1 OBJECT_NAME(OBJECT_ID) FROM sys.objects WHERE type_desc LIKE '%CONSTRAINT' and 
-                         object_name(parent_object_id)=" + "'" + pTabela.Replace("'", "''") + "_LOG' and object_name(object_id) like 'DF__" + pTabela.Substring(0, pTabela.Length>8 ? 8 : pTabela.Length).Replace("'", "''") + "_%'");
-                if (n != null && n.Length > 0)
-                    baza.PolBezW(@" alter table " + pTabela + "_LOG drop constraint " + n);
+                foreach (DataRow n in baza.PolDajDT_DA(@"select OBJECT_NAME(OBJECT_ID) FROM sys.objects WHERE type_desc LIKE '%CONSTRAINT' and 
+                                 object_name(parent_object_id)=" + "'" + pTabela.Replace("'", "''") + "_LOG' and object_name(object_id) like 'DF__" + pTabela.Substring(0, pTabela.Length > 9 ? 9 : pTabela.Length).Replace("'", "''") + "_%'").Rows)
+                    baza.PolBezW(@" alter table " + pTabela + "_LOG drop constraint " + n[0]);
+                foreach (DataRow n in baza.PolDajDT_DA(@"select OBJECT_NAME(OBJECT_ID) FROM sys.objects WHERE type_desc LIKE '%CONSTRAINT' and 
+                         object_name(parent_object_id)=" + "'" + pTabela.Replace("'", "''") + "_LOG' and object_name(object_id) like 'DF__" + pTabela.Substring(0, pTabela.Length>8 ? 8 : pTabela.Length).Replace("'", "''") + "_%'").Rows)
+                    baza.PolBezW(@" alter table " + pTabela + "_LOG drop constraint " + n[0]);
                 return true;
             }
             catch
@@ -1691,11 +1687,11 @@ namespace Infra.Narzedzia
             }
             q += dajdefsql.TworzFKE(tabela, fk);
             fkDoTabeli.Clear();
+            // The referencing tables keep their own column names; the new name reaches their keys
+            // through pk, the columns they point at.
             foreach (KluczeObce kc in DajFKDoTabeli(tabela))
             {
                 KluczeObce nkc = kc;
-                if (nkc.pole == nazwaKolumnyOld)
-                    nkc.pole = nazwaKolumnyNew;
                 fkDoTabeli.Add(nkc);
             }
             q += dajdefsql.TworzFKDoTabeliE(tabela, pk, fkDoTabeli);
@@ -2394,10 +2390,10 @@ namespace Infra.Narzedzia
                 baza.ZamknijTransakcje(false);
                 baza.ZamknijPolaczenie();
             }
-            // true is returned even when the batches were rolled back. Callers find the failure
-            // only in ostatniKomunikat.
+            // false when the run was rolled back; a refused batch leaves its message in
+            // ostatniKomunikat.
             split.Close();
-            return true;
+            return !przerwij;
         }
         /// <summary>
         /// Odczyt wersji pliku SQL, w przypadku niepowodzenia ustawia release

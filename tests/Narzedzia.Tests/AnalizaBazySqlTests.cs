@@ -87,6 +87,18 @@ namespace Narzedzia.Tests
         }
 
         [Fact]
+        public void UsunPolaTabeli_ZdejmujeKazdaWartoscDomyslnaTabeli()
+        {
+            TabelaXKOP();
+            s.Serwer.DodajOdpowiedz("='XKOP' and object_name(object_id) like 'DF__XKOP_%'", "name varchar", "DF__XKOP__Nazwis__1A2B", "DF__XKOP__NrUS__3C4D");
+
+            Assert.True(analiza.UsunPolaTabeli("XKOP", new ArrayList { new DefPolTabeli(3, "Nazwisko", "varchar", 50, 0, 0, "", false) }));
+
+            Assert.NotEmpty(s.Zawierajace("alter table XKOP drop constraint DF__XKOP__Nazwis__1A2B"));
+            Assert.NotEmpty(s.Zawierajace("alter table XKOP drop constraint DF__XKOP__NrUS__3C4D"));
+        }
+
+        [Fact]
         public void ZmianaNazwyKolumny_PrzechodziNaTabeleLOG()
         {
             TabelaXKOP();
@@ -99,6 +111,18 @@ namespace Narzedzia.Tests
                 "alter table XKOP_LOG drop constraint XKOP_LOG_PK",
                 "exec sp_rename 'XKOP_LOG.Nazwisko', 'NazwiskoPelne', 'COLUMN'",
                 "alter table XKOP_LOG add constraint XKOP_LOG_PK primary key (NrEwid, SySlow, Oper, DataCzas, Akcja, LogId)");
+        }
+
+        [Fact]
+        public void ZmianaNazwyKolumnyKlucza_TabeleWskazujaceZachowujaSwojeKolumny()
+        {
+            TabelaXKOP();
+
+            Assert.True(analiza.ZmienNazweKolumny("XKOP", "NrEwid", "NrEwidencyjny"));
+
+            PoKolei(s.Zawierajace("begin tran").Single().Tekst,
+                "alter table XKOP add constraint XKOP_PK primary key (NrEwidencyjny, SySlow)",
+                "alter table KPKOP add constraint XKOP_KPKOP_FK1 foreign key (NrEwid, SySlow)\n\treferences XKOP (NrEwidencyjny, SySlow)");
         }
 
         [Fact]
@@ -183,8 +207,7 @@ namespace Narzedzia.Tests
         {
             s.Serwer.DodajBlad("create procedure P4", "Incorrect syntax");
 
-            ZmienWersjeProc(4);
-
+            Assert.False(ZmienWersjeProc(4));
             Assert.Contains("Incorrect syntax", AnalizaBazySql.ostatniKomunikat);
             Assert.Empty(s.Zawierajace("UPDATE XWersjaDB"));
             Assert.All(s.Zawierajace("create procedure"), z => Assert.Equal("wycofana", z.Transakcja));
