@@ -86,7 +86,6 @@ namespace Infra.Narzedzia
             alter table XSlSkPlPowiazania
                 add constraint XSlSkPlPowiazania_PK primary key clustered
                 (KodSkladnika, TypPowiazania, KodSkladnikaPowiazanego)
-            end
 
             alter table XSlSkPlPowiazania
                 add constraint XSlSkPl_XSlSkPlPowiazania_FK1 foreign key
@@ -106,11 +105,12 @@ namespace Infra.Narzedzia
                  references XSlSkPlPowiazaniaOpisy
                     (TypPowiazania)
                     on update CASCADE on delete CASCADE
+            end
             ";
             // Both XSlSkPl foreign keys point at the same table, so only FK1 cascades and FK2 uses
-            // NO ACTION. SQL Server rejects a second cascade path to the same table. The create
-            // block is guarded by "if not exists", but the three ALTER TABLE statements after
-            // "end" run every time.
+            // NO ACTION. SQL Server rejects a second cascade path to the same table. The three
+            // foreign keys are added inside the "if not exists" block with the table, so a rerun
+            // skips them.
             try {
                 baza.OtworzPolaczenie();
                 baza.OtworzTransakcje();

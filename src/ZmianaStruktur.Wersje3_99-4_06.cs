@@ -10,8 +10,9 @@ namespace Infra.Narzedzia
     {
         /// <summary>
         /// Brings the schema to 3.99 by widening every decision-number column to varchar(128).
-        /// Foreign keys between those columns are dropped first and put back afterwards. Any
-        /// failing step returns false at once and skips the rest of the method.
+        /// Foreign keys between those columns are dropped first and put back afterwards, or put
+        /// back as they were when a widening fails. Any failing step returns false at once and
+        /// skips the rest of the method.
         /// </summary>
         bool Wersja3_99()
         {
@@ -41,6 +42,21 @@ namespace Infra.Narzedzia
             ArrayList fkWplSzcz = analBazy.UsunFKMiedzyTabelami("MDTWplaty", "MDTWplatySzczegoly");
             analBazy.UsunFKMiedzyTabelami("MDTRaty", "MDTWplatySzczegoly");
 
+            // A failed widening puts the keys dropped above back with their old rules before the
+            // step returns, so they are not lost to a rerun that finds nothing left to drop.
+            Func<bool> przywrocKlucze = () =>
+            {
+                analBazy.DodajFK("MDTUpomnienia", fkUpom);
+                analBazy.DodajFK("MDTTytuly", fkTyt);
+                analBazy.DodajFK("MDTUpomnieniaOdsetki", fkUpOdst);
+                analBazy.DodajFK("MDTWplaty", fkWpl);
+                analBazy.DodajFK("MDTUpomnieniaAnulowane", fkUpAnul);
+                analBazy.DodajFK("MDTKaucje", fkKauc);
+                analBazy.DodajFK("MDTRaty", fkRaty);
+                analBazy.DodajFK("MDTWplatySzczegoly", fkWplSzcz);
+                return false;
+            };
+
             // Zmiana struktur
             pol.Clear();
             // Parent and child columns of a foreign key must have matching types. All nine tables
@@ -49,55 +65,55 @@ namespace Infra.Narzedzia
             pol.Add(new DefPolTabeli(
                 0, "NrDec", "varchar", 128, 0, 0, "", false));
             if (!analBazy.ZmienDefPol("MDTDecyzje", pol))
-                return false;
+                return przywrocKlucze();
 
             pol.Clear();
             pol.Add(new DefPolTabeli(
                 0, "Decyzja", "varchar", 128, 0, 0, "", true));
             if (!analBazy.ZmienDefPol("MDTKaucje", pol))
-                return false;
+                return przywrocKlucze();
 
             pol.Clear();
             pol.Add(new DefPolTabeli(
                 0, "NrDec", "varchar", 128, 0, 0, "", false));
             if (!analBazy.ZmienDefPol("MDTRaty", pol))
-                return false;
+                return przywrocKlucze();
 
             pol.Clear();
             pol.Add(new DefPolTabeli(
                 0, "NrDec", "varchar", 128, 0, 0, "", false));
             if (!analBazy.ZmienDefPol("MDTTytuly", pol))
-                return false;
+                return przywrocKlucze();
 
             pol.Clear();
             pol.Add(new DefPolTabeli(
                 0, "NrDec", "varchar", 128, 0, 0, "", false));
             if (!analBazy.ZmienDefPol("MDTUpomnienia", pol))
-                return false;
+                return przywrocKlucze();
 
             pol.Clear();
             pol.Add(new DefPolTabeli(
                 0, "NrDec", "varchar", 128, 0, 0, "", false));
             if (!analBazy.ZmienDefPol("MDTUpomnieniaAnulowane", pol))
-                return false;
+                return przywrocKlucze();
 
             pol.Clear();
             pol.Add(new DefPolTabeli(
                 0, "NrDec", "varchar", 128, 0, 0, "", false));
             if (!analBazy.ZmienDefPol("MDTUpomnieniaOdsetki", pol))
-                return false;
+                return przywrocKlucze();
 
             pol.Clear();
             pol.Add(new DefPolTabeli(
                 0, "NrDec", "varchar", 128, 0, 0, "", false));
             if (!analBazy.ZmienDefPol("MDTWplaty", pol))
-                return false;
+                return przywrocKlucze();
 
             pol.Clear();
             pol.Add(new DefPolTabeli(
                 0, "NrDec", "varchar", 128, 0, 0, "", false));
             if (!analBazy.ZmienDefPol("MDTWplatySzczegoly", pol))
-                return false;
+                return przywrocKlucze();
 
             // Przywrocenie kluczy obcych
             fk.Clear();

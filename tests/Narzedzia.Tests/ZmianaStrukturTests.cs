@@ -92,6 +92,17 @@ namespace Narzedzia.Tests
         }
 
         [Fact]
+        public void Krok3_17_KluczeObceTylkoZNowaTabela()
+        {
+            BazaWWersji(16, 0, 3);
+            DajWersjeBazy();
+
+            string skrypt = s.Zawierajace("create table XSlSkPlPowiazania(").Single().Tekst;
+            Assert.True(skrypt.IndexOf("XSlSkPlPowiazaniaOpisy_XSlSkPlPowiazania_FK1") < skrypt.LastIndexOf("end"));
+            Assert.NotEmpty(s.Zawierajace("update XWersjaDb set Numer1=3, Numer2=17"));
+        }
+
+        [Fact]
         public void Krok3_45_PusteSchematyWypelniaPustymNapisem()
         {
             BazaWWersji(44, 0, 3);
@@ -110,6 +121,20 @@ namespace Narzedzia.Tests
 
             Assert.Single(s.Zawierajace("drop table KPImportZLA"));
             Assert.NotEmpty(s.Zawierajace("update XWersjaDb set Numer1=3, Numer2=68"));
+        }
+
+        [Fact]
+        public void Krok3_99_NieudanePoszerzenie_OddajeZdjeteKluczeObce()
+        {
+            BazaWWersji(98, 0, 3);
+            s.Serwer.DodajOdpowiedz("INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = 'MDTDecyzje'", SerwerTestowy.KolumnyDefinicjiPol, "1 | NrDec | varchar | 20 | NULL | NULL | NULL | NO | 0");
+            s.Serwer.DodajBlad("alter table MDTDecyzje alter column NrDec", "Cannot alter column");
+            DajWersjeBazy();
+
+            int odmowa = Pozycja("alter table MDTDecyzje alter column NrDec");
+            Assert.True(odmowa > 0);
+            Assert.True(s.Zapisy.FindLastIndex(z => z.Tekst.Contains("TABLE_NAME='MDTWplatySzczegoly'  and CONSTRAINT_TYPE='FOREIGN KEY'")) > odmowa);
+            Assert.Empty(s.Zawierajace("update XWersjaDb set Numer1=3, Numer2=99"));
         }
 
         [Fact]
