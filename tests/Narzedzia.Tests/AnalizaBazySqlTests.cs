@@ -99,30 +99,19 @@ namespace Narzedzia.Tests
         }
 
         [Fact]
-        public void ZmianaNazwyKolumny_PrzechodziNaTabeleLOG()
-        {
-            TabelaXKOP();
-
-            Assert.True(analiza.ZmienNazweKolumny("XKOP", "Nazwisko", "NazwiskoPelne"));
-
-            PoKolei(s.Zawierajace("begin tran").Single().Tekst,
-                "exec sp_rename 'XKOP.Nazwisko', 'NazwiskoPelne', 'COLUMN'",
-                "alter table XKOP add constraint XKOP_PK primary key (NrEwid, SySlow)",
-                "alter table XKOP_LOG drop constraint XKOP_LOG_PK",
-                "exec sp_rename 'XKOP_LOG.Nazwisko', 'NazwiskoPelne', 'COLUMN'",
-                "alter table XKOP_LOG add constraint XKOP_LOG_PK primary key (NrEwid, SySlow, Oper, DataCzas, Akcja, LogId)");
-        }
-
-        [Fact]
-        public void ZmianaNazwyKolumnyKlucza_TabeleWskazujaceZachowujaSwojeKolumny()
+        public void ZmianaNazwyKolumnyKlucza_PrzechodziNaTabeleLOG_TabeleWskazujaceZachowujaSwojeKolumny()
         {
             TabelaXKOP();
 
             Assert.True(analiza.ZmienNazweKolumny("XKOP", "NrEwid", "NrEwidencyjny"));
 
             PoKolei(s.Zawierajace("begin tran").Single().Tekst,
+                "exec sp_rename 'XKOP.NrEwid', 'NrEwidencyjny', 'COLUMN'",
                 "alter table XKOP add constraint XKOP_PK primary key (NrEwidencyjny, SySlow)",
-                "alter table KPKOP add constraint XKOP_KPKOP_FK1 foreign key (NrEwid, SySlow)\n\treferences XKOP (NrEwidencyjny, SySlow)");
+                "alter table KPKOP add constraint XKOP_KPKOP_FK1 foreign key (NrEwid, SySlow)\n\treferences XKOP (NrEwidencyjny, SySlow)",
+                "alter table XKOP_LOG drop constraint XKOP_LOG_PK",
+                "exec sp_rename 'XKOP_LOG.NrEwid', 'NrEwidencyjny', 'COLUMN'",
+                "alter table XKOP_LOG add constraint XKOP_LOG_PK primary key (NrEwidencyjny, SySlow, Oper, DataCzas, Akcja, LogId)");
         }
 
         [Fact]
