@@ -1686,14 +1686,8 @@ namespace Infra.Narzedzia
                 fk.Add(nkc);
             }
             q += dajdefsql.TworzFKE(tabela, fk);
-            fkDoTabeli.Clear();
-            // The referencing tables keep their own column names; the new name reaches their keys
-            // through pk, the columns they point at.
-            foreach (KluczeObce kc in DajFKDoTabeli(tabela))
-            {
-                KluczeObce nkc = kc;
-                fkDoTabeli.Add(nkc);
-            }
+            // The referencing tables keep the keys read above on their own column names; the new
+            // name reaches them through pk, the columns they point at.
             q += dajdefsql.TworzFKDoTabeliE(tabela, pk, fkDoTabeli);
             if (logExists)
             {
